@@ -1,0 +1,11 @@
+using TriLibCore.General;
+using UnityEngine;
+
+public class testWebGL : MonoBehaviour
+{
+	void Start()
+	{
+		// Logs a fixed message at start; nothing else runs.
+		Debug.Log("Only for WebGL");
+	}
+}
