@@ -2,7 +2,6 @@ using com.pelvania.common.banners;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.SocialPlatforms.Impl;
 
 /// <summary>
 /// Writes a fixed banner list to banners.json in persistent data, overwriting any existing file.

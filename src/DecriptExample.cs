@@ -1,6 +1,4 @@
-using com.pelvania.common.classes;
 using UnityEngine;
-using static Proyecto;
 
 public class DecriptExample : MonoBehaviour
 {

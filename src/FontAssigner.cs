@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public class FontAssigner : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using com.pelvania.common.services.data;
 
 /// <summary>
 /// Keeps one text per tag field, in sibling order, and publishes the whole list after every change.

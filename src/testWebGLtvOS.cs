@@ -1,4 +1,3 @@
-using TriLibCore.General;
 using UnityEngine;
 
 public class testWebGLtvOS : MonoBehaviour
