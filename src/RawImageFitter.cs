@@ -37,9 +37,7 @@ public class RawImageFitter : MonoBehaviour
         float _width = 0;
         float _height = 0;
         
-        // GetComponentInParent includes this object, so this can return the image's own
-        // RectTransform.
-        RectTransform _parentRectTransform = _image.GetComponentInParent<RectTransform>();
+        RectTransform _parentRectTransform = _image.transform.parent.GetComponent<RectTransform>();
         RectTransform _thisRectTransform = _image.GetComponent<RectTransform>();
 
         if (_image.texture != null)

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -15,5 +17,10 @@ static class TestSettings
         string path = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(path);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", path);
+        // The app's server setting points at a free loopback port, where tests start the stand-in server.
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        Environment.SetEnvironmentVariable("APP_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/");
+        probe.Stop();
     }
 }

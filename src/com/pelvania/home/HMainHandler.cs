@@ -40,6 +40,10 @@ namespace com.pelvania.home
             // and appends to Data.Archive.items.
             if (Data.Archive == null) yield return StartCoroutine(InitializeArchive());
             if (Data.AllProjects == null) yield return StartCoroutine(InitializeServer());
+
+            // Banners come after the local server, whose unpacking deletes the folders beside it.
+            yield return StartCoroutine(UpdateBanners());
+            viewer.LoadBanners();
             
             // The float pref acts as a one-time migration flag; it is set to 4 only at the end of
             // the corrections, so an interrupted run repeats them next launch.

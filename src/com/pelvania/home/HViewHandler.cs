@@ -12,6 +12,7 @@ namespace com.pelvania.home
         public GameObject versionPanel;
         public GameObject releaseCodeBanner;
         public GameObject exitButton;
+        public GameObject[] banners;
         public bool Guest { get; set; }
 
         // Start is called before the first frame update
@@ -33,6 +34,15 @@ namespace com.pelvania.home
             if (loginPanel.GetComponent<CanvasGroup>().alpha == 0 && !releaseCodeBanner.activeSelf)
             {
                 releaseCodeBanner.SetActive(true);
+            }
+        }
+
+        // Called by HMainHandler once UpdateBanners has stored the banner images.
+        public void LoadBanners()
+        {
+            for (int i = 0; i < banners.Length; i++)
+            {
+                LoadBannerImg(banners[i], i);
             }
         }
 

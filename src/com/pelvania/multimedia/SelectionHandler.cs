@@ -344,6 +344,8 @@ namespace com.pelvania.multimedia
                 }
                 i++;
             }
+            // The demo model buttons are destroyed with the rest, so none is counted any more.
+            demoModelButtons = 0;
         }
 
         private void ShowHideButtons()
@@ -380,6 +382,22 @@ namespace com.pelvania.multimedia
 
         private void ShowDemoModels()
         {
+            // One button per demo model of the server, in its order, right after the fixed buttons;
+            // each downloads and imports its model's zip.
+            common.server.Demo3DModelHandler demos = common.utils.Singleton<common.server.Demo3DModelHandler>.Instance;
+            for(int i = 0; i < demos.Names.Count; i++)
+            {
+                string demoName = demos.Names[i];
+                GameObject demoButton = Instantiate(modelDemoElementGO);
+                demoButton.SetActive(true);
+                demoButton.transform.SetParent(selectionSV, false);
+                demoButton.transform.SetSiblingIndex(defaultButtons + demoModelButtons);
+                demoButton.name = demoName;
+                demoButton.GetComponentInChildren<RawImage>().texture = demos.Thumbnails[i];
+                demoButton.GetComponentInChildren<TextMeshProUGUI>().text = demoName;
+                demoButton.GetComponent<Button>().onClick.AddListener(() => StartCoroutine(DownloadSelectedZip(demoName)));
+                demoModelButtons++;
+            }
         }
 
         private IEnumerator DownloadSelectedZip(string _name)

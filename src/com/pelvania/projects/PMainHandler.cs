@@ -194,7 +194,7 @@ namespace com.pelvania.projects
             {
                 listtags.Remove(tag);
             }
-            Data.CurrentProject.tags = listtags.ToArray();
+            UpdateProjectTags(listtags);
             // The label is rebuilt from the full list each time, in the order the tags were
             // switched on.
             viewHandler.tagsText.text = "";

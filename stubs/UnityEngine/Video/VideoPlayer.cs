@@ -1,0 +1,46 @@
+// Stand-in for the Unity engine (UnityEngine.Video): plain, runs the app's code; not the real engine.
+namespace UnityEngine.Video
+{
+    /// <summary>
+    /// Keeps the player's state; no video is decoded or shown.
+    /// </summary>
+    public sealed class VideoPlayer : Behaviour
+    {
+        public string url;
+        public bool isLooping;
+
+        private bool m_IsPlaying;
+        private bool m_IsPaused;
+
+        public bool isPlaying
+        {
+            get { return m_IsPlaying; }
+        }
+
+        public bool isPaused
+        {
+            get { return m_IsPaused; }
+        }
+
+        public void Play()
+        {
+            m_IsPlaying = true;
+            m_IsPaused = false;
+        }
+
+        public void Pause()
+        {
+            if (m_IsPlaying)
+            {
+                m_IsPlaying = false;
+                m_IsPaused = true;
+            }
+        }
+
+        public void Stop()
+        {
+            m_IsPlaying = false;
+            m_IsPaused = false;
+        }
+    }
+}

@@ -1,0 +1,203 @@
+using com.pelvania.common.localization;
+using com.pelvania.common.utils;
+using com.pelvania.home;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Home.StartScene;
+
+namespace Tests.Home
+{
+    // J5 links and exit, J6 scene change, J28 DestroyByTime.
+    public class HomeUiTests
+    {
+        public HomeUiTests()
+        {
+            Host.Reset();
+        }
+
+        [Fact]
+        public void HomeLinks_OpenTheirAddresses_AndExitQuits()
+        {
+            HMainHandler main = Go("Main", null).AddComponent<HMainHandler>();
+            for (int i = 0; i < 6; i++)
+                main.OpenLink(i);
+            for (int i = 0; i < 3; i++)
+                main.OnBannerClicked(i);
+            main.OnInAppsClicked();
+            main.OnLogoClick();
+            main.OnAClassLogoClick();
+            main.Exit();
+
+            Assert.Equal(new[]
+            {
+                "https://www.facebook.com/exampleoutreach/", "", "https://twitter.com/exampleoutreach",
+                "https://www.instagram.com/exampleoutreach/", "", "mailto:contact@outreach.example",
+                "http://www.studio.example/arapp/beta/index.php", "http://arapp.example/tutorials.html",
+                "http://www.studio.example/arapp/resources.html", "https://outreach.example/contact/",
+                "https://outreach.example", "http://arapp-education.example/",
+            }, Host.OpenedUrls);
+            Assert.True(Host.QuitRequested);
+        }
+
+        [Fact]
+        public void LoadScene_ShowsTheChanger_AndLoadsTheNamedScene()
+        {
+            GameObject view = Go("View", null);
+            GameObject changer = Go("SceneChanger", view);
+            changer.SetActive(false);
+            ViewHandler handler = view.AddComponent<ViewHandler>();
+
+            handler.LoadScene(ViewHandler.SCENES.Projects);
+            Assert.True(changer.activeSelf);
+            handler.LoadScene(7);
+            handler.LoadScene(8);
+
+            Assert.Equal(new[] { "3 - Projects", "7 - Printer", "" }, Host.LoadedScenes);
+        }
+
+        [Fact]
+        public void DestroyByTime_RemovesItsObjectAfterTheLoadingLimit()
+        {
+            Host.DeltaTime = 1f;
+            GameObject overlay = new GameObject("Loading");
+            overlay.AddComponent<DestroyByTime>();
+
+            Host.RunFrames((int)Utils.max_loading_time - 1);
+            Assert.True(overlay != null);
+            Host.RunFrames(2);
+            Assert.True(overlay == null);
+            Assert.Contains("Loading", Host.Logs);
+        }
+    }
+
+    // J7: the one persistent modal window host.
+    public class ModalWindowTests
+    {
+        private readonly ModalWindowHandler modal;
+        private string answer = "";
+
+        public ModalWindowTests()
+        {
+            Host.Reset();
+            modal = Modal();
+            Host.RunFrame();
+        }
+
+        private string L(string _key)
+        {
+            return LanguageHandler.Instance.GetString(_key);
+        }
+
+        [Fact]
+        public void MessageWindow_ClosesWhenFinished_AndAppendsExtraToTheLastMessage()
+        {
+            modal.ShowMessageWindow("Title", "Loading");
+            modal.UpdateMessageWindow("", "", " 50%");
+            modal.UpdateMessageWindow("", "", " 60%");
+            Assert.Equal("Loading 60%", Message(modal.messageWindow));
+            Assert.True(Shown(modal.mainPanel));
+
+            modal.Finished = true;
+            Host.RunFrames(2);
+            Assert.False(Shown(modal.messageWindow));
+            Assert.False(Shown(modal.mainPanel));
+        }
+
+        [Fact]
+        public void MessageWindow_TimesOutWithAnError()
+        {
+            Host.DeltaTime = 0.5f;
+            modal.ShowMessageWindow("", "Loading");
+            Assert.True(Host.RunUntil(() => Message(modal.messageWindow) == L("error_time_limit")));
+            Assert.True(Time.time >= Utils.max_loading_time);
+            Assert.Equal(L("error"), Message(modal.messageWindow, "title"));
+
+            Assert.True(Host.RunUntil(() => !Shown(modal.messageWindow)));
+            Assert.True(modal.Finished);
+        }
+
+        [Fact]
+        public void CancelOkWindow_HasCaptionsAndIcon_AndRunsTheChosenAnswer()
+        {
+            modal.ShowCancelOkWindow("T", "M", () => answer += "cancel", () => answer += "ok", "keep", "", 1);
+            Assert.Equal(("KEEP", L("modal_ok")), (modal.cancelButtonText2.text, modal.okButtonText.text));
+            Assert.Same(modal.cancelIconImages[1], modal.cancelIcon.sprite);
+            modal.Cancel();
+            Host.RunFrame();
+
+            modal.ShowCancelOkWindow("T", "M", () => answer += "cancel", () => answer += "ok");
+            Assert.Equal(L("modal_cancel"), modal.cancelButtonText.text);
+            modal.Accept();
+            Host.RunFrame();
+
+            Assert.Equal("cancelok", answer);
+            Assert.False(Shown(modal.cancelOkWindow));
+        }
+
+        [Fact]
+        public void OpeningAWindow_DropsTheOneShowing()
+        {
+            modal.ShowCancelOkWindow("T", "M", () => answer += "cancel", () => answer += "ok");
+            modal.ShowAcceptWindow("T", "Accept me", () => answer += "accepted");
+            Assert.False(Shown(modal.cancelOkWindow));
+            modal.Accept();
+            Host.RunFrames(2);
+
+            Assert.Equal("accepted", answer);
+        }
+
+        [Fact]
+        public void DontShowOption_IsHandedToTheAnswer()
+        {
+            modal.ShowAcceptWindowWithButton("T", "M", (dontShow) => answer += "accept:" + dontShow);
+            Assert.True(modal.dontShowButton.activeSelf);
+            modal.dontShowButton.GetComponentInChildren<Toggle>().isOn = true;
+            modal.Accept();
+            Host.RunFrame();
+
+            modal.ShowCancelOkWindowWithButton("T", "M", (dontShow) => answer += " cancel:" + dontShow, (dontShow) => answer += " ok:" + dontShow);
+            modal.Cancel();
+            Host.RunFrame();
+
+            modal.ShowARVRTipsWindow(true, (dontShow) => answer += " tips:" + dontShow);
+            Assert.True(modal.upDownTip.activeSelf);
+            modal.Accept();
+            Host.RunFrame();
+
+            Assert.Equal("accept:True cancel:False tips:False", answer);
+        }
+
+        [Fact]
+        public void TapWindow_AcceptsOnAClick_AndARCoreDimsTheBackdrop()
+        {
+            modal.ShowARCoreWindow(() => answer += "arcore");
+            Assert.Equal(100, ((Color32)modal.mainPanel.GetComponent<Image>().color).a);
+            modal.Accept();
+            Host.RunFrame();
+            Assert.Equal(180, ((Color32)modal.mainPanel.GetComponent<Image>().color).a);
+
+            modal.ShowTapWindow(() => answer += " tap");
+            Host.RunFrame();
+            Assert.Equal("arcore", answer);
+            Host.MouseButtonsDown[0] = true;
+            Host.RunFrames(2);
+
+            Assert.Equal("arcore tap", answer);
+        }
+
+        [Fact]
+        public void OnlyTheFirstHostSurvives_SceneLoads()
+        {
+            GameObject second = new GameObject("ModalWindow");
+            second.AddComponent<ModalWindowHandler>();
+            Assert.True(second == null);
+            SceneManager.LoadScene("1 - Viewer");
+            Host.RunFrame();
+
+            Assert.Same(modal, ModalWindowHandler.Instance);
+            Assert.True(modal != null);
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System.IO;
+using System.Linq;
+using com.pelvania.common.server;
+using com.pelvania.common.utils;
+using UnityEngine;
+using Xunit;
+using static Tests.Home.StartScene;
+
+namespace Tests.Home
+{
+    using Projects = com.pelvania.common.server.Projects;
+
+    // J1: HMainHandler's start-up, first and later runs, with the server down.
+    public class StartUpTests
+    {
+        public StartUpTests()
+        {
+            Clean();
+        }
+
+        [Fact]
+        public void FirstRun_UnpacksTheBundledServer_AndLoadsAnEmptyArchiveAndProjects()
+        {
+            StartUp();
+
+            Assert.Contains("Cannot connect to destination host", Host.Errors);
+            Assert.Contains("SERVER NOT FOUND", Host.Errors);
+            Assert.False(File.Exists(Utils.local_server_zip));
+            Assert.Empty(Read<Projects>(Utils.local_server + Utils.project_data, Utils.encryption_key_projs, Utils.encryption_auth_projs).projects);
+            Assert.Empty(Data.AllProjects.projects);
+            Assert.True(Directory.Exists(Utils.pdf_path));
+            // The bundled archive is empty; the corrections add the default project picture.
+            ArchiveContent logo = Assert.Single(Data.Archive.items);
+            Assert.Equal(("project", "aclass_logo_solo", "jpg"), (logo.type, logo.name, logo.extension));
+            Assert.Equal(Utils.local_server_archive + "projects/aclass_logo_solo.jpg", FilesHelper.GetProjectURL(logo.id));
+            Assert.Single(Read<Archive>(Utils.local_server_archive + Utils.archive_data, Utils.encryption_key_archive, Utils.encryption_auth_archive).items);
+        }
+
+        [Fact]
+        public void LaterRun_EncryptsLegacyJson_AndCorrectsOnce()
+        {
+            Directory.CreateDirectory(Utils.local_server_archive);
+            File.WriteAllText(Utils.local_path + "old.pdf", "pdf");
+            File.WriteAllText(Utils.local_server_archive + Utils.archive_json, JsonUtility.ToJson(new Archive
+            {
+                items = new[] { new ArchiveContent(1, "model", "car", "glb", ""), new ArchiveContent(2, "model", "box", "obj", "") }
+            }));
+            Concept concept = new Concept();
+            concept.farContents.modelContents = new[] { new ModelContent { id = 1, ry = 90 }, new ModelContent { id = 2, ry = 90 }, new ModelContent { id = 7, ry = 90 } };
+            concept.closeContents.textContents = new[] { new TextContent { rx = 10, rz = 5 } };
+            Projects legacy = new Projects { projects = new[] { new Project { id = 0, scenes = new[] { new Scene { id = 3, concepts = new[] { concept } } } } } };
+            File.WriteAllText(Utils.local_server + Utils.project_json, JsonUtility.ToJson(legacy));
+
+            StartUp();
+
+            Assert.False(File.Exists(Utils.local_server + Utils.project_json));
+            Assert.False(File.Exists(Utils.local_server_archive + Utils.archive_json));
+            Assert.True(File.Exists(Utils.pdf_path + "old.pdf"));
+            // Only glTF/GLB models turn by -180; texts get +90 on X and +180 on Z; all saved.
+            Concept saved = Read<Projects>(Utils.local_server + Utils.project_data, Utils.encryption_key_projs, Utils.encryption_auth_projs).projects[0].scenes[0].concepts[0];
+            Assert.Equal(new[] { -90f, 90f, 90f }, saved.farContents.modelContents.Select(m => m.ry));
+            Assert.Equal((100f, 185f), (saved.closeContents.textContents[0].rx, saved.closeContents.textContents[0].rz));
+            Assert.Equal(new[] { 1, 2, 3 }, Data.Archive.items.Select(i => i.id));
+            Assert.Equal(2, Data.ArchiveModels.Count);
+
+            // The next start finds the flag set and leaves the rotations alone.
+            Host.Reset();
+            Data.Archive = null;
+            Data.AllProjects = null;
+            StartUp();
+            Assert.Equal(-90f, Data.AllProjects.projects[0].scenes[0].concepts[0].farContents.modelContents[0].ry);
+            Assert.Equal(3, Data.Archive.items.Length);
+        }
+
+        [Fact]
+        public void LaterRun_WithoutArchiveFile_UnpacksTheServerAgain()
+        {
+            Directory.CreateDirectory(Utils.local_server);
+            Directory.CreateDirectory(Utils.local_path + "Other");
+            PlayerPrefs.SetFloat(Prefs.PPrefs_AppVersion4, 4);
+
+            StartUp();
+
+            Assert.Contains("NO ARCHIVE FILE", Host.Errors);
+            Assert.False(Directory.Exists(Utils.local_path + "Other"));
+            Assert.Empty(Data.Archive.items);
+        }
+    }
+
+    // The encrypted data files (Data.Save*, HMainHandler, CodeValidator) rest on Encryption.
+    public class EncryptionTests
+    {
+        [Fact]
+        public void RoundTrip_KeepsTheText_AndThePayloadStaysInFront()
+        {
+            string text = "código;2030-01-01;ü";
+            string sealedText = Encryption.SimpleEncrypt(text, Utils.encryption_key_code, Utils.encryption_auth_code);
+            Assert.Equal(text, Encryption.SimpleDecrypt(sealedText, Utils.encryption_key_code, Utils.encryption_auth_code, 0));
+            Assert.NotEqual(sealedText, Encryption.SimpleEncrypt(text, Utils.encryption_key_code, Utils.encryption_auth_code));
+
+            string withPayload = Encryption.SimpleEncrypt(text, Utils.encryption_key_projs, Utils.encryption_auth_projs, new byte[] { 7, 8, 9 });
+            Assert.Equal(new byte[] { 7, 8, 9 }, System.Convert.FromBase64String(withPayload).Take(3));
+            Assert.Equal(text, Encryption.SimpleDecrypt(withPayload, Utils.encryption_key_projs, Utils.encryption_auth_projs, 3));
+        }
+
+        [Fact]
+        public void TamperedWrongKeyOrBrokenText_GivesNull()
+        {
+            string sealedText = Encryption.SimpleEncrypt("{\"items\":[]}", Utils.encryption_key_archive, Utils.encryption_auth_archive);
+            byte[] bytes = System.Convert.FromBase64String(sealedText);
+            bytes[20] ^= 1;
+
+            Assert.Null(Encryption.SimpleDecrypt(System.Convert.ToBase64String(bytes), Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
+            Assert.Null(Encryption.SimpleDecrypt(sealedText, Utils.encryption_key_projs, Utils.encryption_auth_projs, 0));
+            Assert.Null(Encryption.SimpleDecrypt(sealedText.Substring(0, 40), Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
+            Assert.Null(Encryption.SimpleDecrypt("{\"items\":[]}", Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
+            Assert.Null(Encryption.SimpleDecrypt("", Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.IO;
+using com.pelvania.common.server;
+using com.pelvania.common.utils;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Tests.Projects
+{
+    /// <summary>
+    /// The host's part shared by the Projects and Viewer tests: scene objects and stored data.
+    /// </summary>
+    public static class Build
+    {
+        // A UI object under _parent (a root when null).
+        public static GameObject Go(string _name, GameObject _parent = null, bool _active = true)
+        {
+            GameObject go = new GameObject(_name, typeof(RectTransform));
+            if (_parent != null)
+                go.transform.SetParent(_parent.transform, false);
+            go.SetActive(_active);
+            return go;
+        }
+
+        public static T Add<T>(string _name, GameObject _parent) where T : Component
+        {
+            return Go(_name, _parent).AddComponent<T>();
+        }
+
+        // The persistent modal window of every scene, with the windows these screens open.
+        public static ModalWindowHandler Modal()
+        {
+            GameObject root = Go("ModalWindow", null, false);
+            ModalWindowHandler modal = root.AddComponent<ModalWindowHandler>();
+            modal.mainPanel = Window("Main", root);
+            modal.messageWindow = Window("Message", root);
+            modal.cancelOkWindow = Window("CancelOk", root);
+            modal.acceptWindow = Window("Accept", root);
+            modal.dontShowButton = Go("DontShow", modal.acceptWindow);
+            Add<Toggle>("Toggle", modal.dontShowButton);
+            root.SetActive(true);
+            Add<EventSystem>("EventSystem", null);
+            return modal;
+        }
+
+        // The text of the accept window, "" while it is hidden.
+        public static string Accept(ModalWindowHandler _modal)
+        {
+            if (_modal.acceptWindow.GetComponent<CanvasGroup>().alpha == 0)
+                return "";
+            return _modal.acceptWindow.transform.Find("Texts/message").GetComponent<TextMeshProUGUI>().text;
+        }
+
+        public static void Picture(string _path, int _width, int _height)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(_path));
+            File.WriteAllBytes(_path, new Texture2D(_width, _height).EncodeToJPG());
+        }
+
+        // The projects file as the app stored it.
+        public static Project[] Saved()
+        {
+            string json = Encryption.SimpleDecrypt(File.ReadAllText(Utils.local_server + Utils.project_data), Utils.encryption_key_projs, Utils.encryption_auth_projs, 0);
+            return JsonUtility.FromJson<com.pelvania.common.server.Projects>(json).projects;
+        }
+
+        // Starts from no stored files but the given archive and projects.
+        public static void Store(Archive _archive, params Project[] _projects)
+        {
+            foreach (string dir in new[] { Utils.local_server, Utils.pdf_path })
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+            Directory.CreateDirectory(Utils.pdf_path);
+            Data.Archive = _archive;
+            Data.AllProjects = new com.pelvania.common.server.Projects { projects = _projects };
+            Data.SaveArchive();
+            Data.SaveProjects();
+        }
+
+        private static GameObject Window(string _name, GameObject _parent)
+        {
+            GameObject window = Go(_name, _parent);
+            window.AddComponent<CanvasGroup>();
+            GameObject texts = Go("Texts", window);
+            Add<TextMeshProUGUI>("title", texts);
+            Add<TextMeshProUGUI>("message", texts);
+            return window;
+        }
+    }
+}
