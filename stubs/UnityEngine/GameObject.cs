@@ -153,7 +153,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Self first, then the children depth-first in sibling order; inactive objects only when asked.
+        /// Self first (even when inactive), then the children depth-first in sibling order; inactive
+        /// children only when asked.
         /// </summary>
         public T GetComponentInChildren<T>(bool _includeInactive = false)
         {
@@ -187,12 +188,9 @@ namespace UnityEngine
             return default;
         }
 
+        // The object itself is always searched, as in Unity; its children only when active or asked.
         private void Collect<T>(List<T> _found, bool _includeInactive, bool _selfOnly)
         {
-            if (!_includeInactive && !_selfOnly && !activeInHierarchy)
-            {
-                return;
-            }
             foreach (Component component in components)
             {
                 if (component is T match)
@@ -206,7 +204,10 @@ namespace UnityEngine
             }
             foreach (Transform child in transform.children)
             {
-                child.gameObject.Collect(_found, _includeInactive, false);
+                if (_includeInactive || child.gameObject.activeInHierarchy)
+                {
+                    child.gameObject.Collect(_found, _includeInactive, false);
+                }
             }
         }
 

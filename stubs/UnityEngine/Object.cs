@@ -106,6 +106,10 @@ namespace UnityEngine
         {
             foreach (GameObject root in Engine.Roots())
             {
+                if (!root.activeInHierarchy)
+                {
+                    continue;
+                }
                 T found = root.GetComponentInChildren<T>(false);
                 if (found != null)
                 {

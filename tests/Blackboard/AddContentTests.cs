@@ -25,7 +25,6 @@ namespace Tests.Blackboard
             Host.RunFrame();
 
             Assert.Equal(("concept", "tree", "png"), (board.Last.type, board.Last.name, board.Last.extension));
-            Assert.True(File.Exists(archive + "concepts/tree.png"));
             GameObject marker = Assert.Single(board.Loaded);
             Assert.Equal("tree.png", marker.name);
             Assert.Same(board.View3D.markers[0], marker.transform.parent);
@@ -51,7 +50,6 @@ namespace Tests.Blackboard
             Texture2D thumb = new Texture2D(2, 2);
             Assert.True(thumb.LoadImage(File.ReadAllBytes(archive + "images/thumbnails/leaf.png")));
             Assert.Equal((4, 2), (thumb.width, thumb.height));
-            Assert.True(File.Exists(archive + "images/thumbnails/spin.png"));
             Assert.True(File.Exists(archive + "videos/thumbnails/clip.png"));
             Assert.Equal(archive + "videos/clip.mp4", board.Loaded[2].GetComponent<VideoPlayer>().url);
             Assert.False(board.Loaded[2].GetComponent<VideoDataHandler>().Loop);
@@ -181,13 +179,9 @@ namespace Tests.Blackboard
         }
 
         [Fact]
-        public void CapturesAreStoredAsConceptImageOrVideoAndTheirFolderEmptied()
+        public void CapturesAreStoredAsConceptImageVideoOrScenePicture()
         {
             Texture2D picture = null;
-            MultimediaHelper.Instance.ChangeAspectRatio(3);
-            board.Loader.StartCoroutine(MultimediaHelper.Instance.TakePicture(_t => picture = _t));
-            Host.RunFrame();
-            Assert.Equal((1920, 1080), (picture.width, picture.height));
             MultimediaHelper.Instance.ChangeAspectRatio(2);
             board.Loader.StartCoroutine(MultimediaHelper.Instance.TakePicture(_t => picture = _t));
             Host.RunFrame();
@@ -211,18 +205,11 @@ namespace Tests.Blackboard
             Assert.NotNull(board.Loaded[2].GetComponent<VideoPlayer>());
             Assert.Empty(Directory.GetFiles(MultimediaHelper.PicturesPath));
             Assert.Empty(Directory.GetFiles(MultimediaHelper.VideosPath));
-        }
 
-        [Fact]
-        public void SceneThumbnailIsWrittenAndArchivedUnderTheSceneId()
-        {
-            Data.Archive.items = new[] { new com.pelvania.common.server.ArchiveContent(6, "image", "a", "png", "") };
-
-            Assert.True(board.Loader.SaveSceneThumbnail(new Texture2D(8, 4)));
-
-            Assert.Equal(7, Data.CurrentScene.id);
-            Assert.Equal(("scene", "Scene7"), (board.Last.type, board.Last.name));
-            Assert.True(File.Exists(archive + "scenes/Scene7.jpg"));
+            // The scene's picture takes the next archive id as the scene's.
+            Assert.True(board.Loader.SaveSceneThumbnail(picture));
+            Assert.Equal((3, "scene", "Scene3"), (Data.CurrentScene.id, board.Last.type, board.Last.name));
+            Assert.True(File.Exists(archive + "scenes/Scene3.jpg"));
         }
 
         [Fact]

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Home.HomeServerScene;
-using static Tests.Home.StartScene;
 
 namespace Tests.Home
 {
@@ -16,7 +15,7 @@ namespace Tests.Home
         public BannersTests()
         {
             // A first run: no stored banners yet.
-            Clean();
+            StartScene.Clean();
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Tests.Home
             return login;
         }
 
-        // The home scene with four banners, each image in a 400x200 box, and the login panel's CodeValidator.
+        // The home scene with four 400x200 banners, and the login panel's CodeValidator.
         public static HMainHandler BuildHome()
         {
             HMainHandler main = StartScene.Home();
@@ -52,7 +52,7 @@ namespace Tests.Home
             }
             foreach (GameObject banner in view.banners)
             {
-                banner.GetComponentInChildren<RawImage>().GetComponent<RectTransform>().sizeDelta = new Vector2(400, 200);
+                banner.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 200);
             }
             return main;
         }
@@ -70,10 +70,15 @@ namespace Tests.Home
             return field;
         }
 
-        // The message of a window while it shows, else null.
-        public static string Showing(GameObject _window)
+        public static ModalWindowHandler Modal()
         {
-            return Shown(_window) ? Message(_window) : null;
+            return StartScene.Modal();
+        }
+
+        // The message of a window while it shows, else null.
+        public static string Shown(GameObject _window)
+        {
+            return StartScene.Shown(_window) ? Message(_window) : null;
         }
 
         public static string L(string _key)

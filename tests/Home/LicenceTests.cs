@@ -5,7 +5,6 @@ using com.pelvania.home;
 using UnityEngine;
 using Xunit;
 using static Tests.Home.HomeServerScene;
-using static Tests.Home.StartScene;
 
 namespace Tests.Home
 {
@@ -19,22 +18,23 @@ namespace Tests.Home
         public LicenceTests()
         {
             // No stored code.
-            Clean();
+            StartScene.Clean();
         }
 
         // The login panel's Start runs on the first frame.
         private void StartLogin()
         {
             modal = Modal();
-            login = LoginPanel(Go("LoginPanel", null, typeof(CanvasGroup)));
+            login = LoginPanel(StartScene.Go("LoginPanel", null, typeof(CanvasGroup)));
             Host.RunFrame();
         }
 
-        // A window that shows up within 200 frames; a request to no server ends in one quickly.
+        // The window's message once it shows, or null when none shows while the frames run (frames wait
+        // for a pending request, so one that was sent has ended by then).
         private string NextWindow(GameObject _window)
         {
-            Host.RunUntil(() => Showing(_window) != null, 200);
-            return Showing(_window);
+            Host.RunUntil(() => Shown(_window) != null, 2000);
+            return Shown(_window);
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Tests.Home
 
             Assert.Equal(L("error_code_check"), NextWindow(modal.acceptWindow));
             modal.Accept();
-            Assert.True(Host.RunUntil(() => Showing(modal.acceptWindow) == L("error_internet"), 200));
+            Assert.True(Host.RunUntil(() => Shown(modal.acceptWindow) == L("error_internet")));
             Assert.False(Utils.logged);
         }
 
@@ -102,11 +102,11 @@ namespace Tests.Home
             StartLogin();
             login.SetInvitationCode(Field("INVITE-1"));
             login.CheckInvitationCode();
-            Assert.Equal(L("checking_code"), Showing(modal.messageWindow));
+            Assert.Equal(L("checking_code"), Shown(modal.messageWindow));
 
             Assert.True(Host.RunUntil(() => login.errorTextRegister.text != ""));
             Assert.Equal(L("error_code_incorrect"), login.errorTextRegister.text);
-            Assert.True(Host.RunUntil(() => Showing(modal.messageWindow) == null));
+            Assert.True(Host.RunUntil(() => Shown(modal.messageWindow) == null));
             Assert.False(login.registrationPanel.activeSelf);
         }
 
@@ -118,10 +118,10 @@ namespace Tests.Home
             login.SetUserName(Field("Ana"));
             login.SetEmail(Field("ana@school.example"));
             login.Register();
-            Assert.Equal(L("registering_user"), Showing(modal.messageWindow));
+            Assert.Equal(L("registering_user"), Shown(modal.messageWindow));
 
             // The school is empty: the message closes, and no request meets the missing server.
-            Assert.True(Host.RunUntil(() => Showing(modal.messageWindow) == null));
+            Assert.True(Host.RunUntil(() => Shown(modal.messageWindow) == null));
             Assert.Null(NextWindow(modal.acceptWindow));
         }
 
@@ -134,8 +134,8 @@ namespace Tests.Home
 
             using StandInServer server = new StandInServer();
             login.RecoverCode(Field("ana@school.example"));
-            Assert.True(Host.RunUntil(() => Showing(modal.acceptWindow) != null));
-            Assert.Equal(L("error_email_not_registered"), Showing(modal.acceptWindow));
+            Assert.True(Host.RunUntil(() => Shown(modal.acceptWindow) != null));
+            Assert.Equal(L("error_email_not_registered"), Shown(modal.acceptWindow));
         }
 
         [Fact]
@@ -178,11 +178,11 @@ namespace Tests.Home
             Assert.True(Host.RunUntil(() => StartedUp(main)));
 
             main.ReleaseCode();
-            Assert.Equal(L("release_code_warning"), Showing(modal.cancelOkWindow));
+            Assert.Equal(L("release_code_warning"), Shown(modal.cancelOkWindow));
             modal.Accept();
             Assert.Equal(L("release_code_error"), NextWindow(modal.acceptWindow));
             modal.Accept();
-            Assert.True(Host.RunUntil(() => Showing(modal.acceptWindow) == null));
+            Assert.True(Host.RunUntil(() => Shown(modal.acceptWindow) == null));
 
             // With a stored (expired) code the refusing server answers; the error is logged, the file kept.
             StoreCode(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-10));

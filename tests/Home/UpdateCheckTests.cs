@@ -3,7 +3,6 @@ using com.pelvania.home;
 using UnityEngine;
 using Xunit;
 using static Tests.Home.HomeServerScene;
-using static Tests.Home.StartScene;
 
 namespace Tests.Home
 {
@@ -12,7 +11,7 @@ namespace Tests.Home
     {
         public UpdateCheckTests()
         {
-            Clean();
+            StartScene.Clean();
         }
 
         [Fact]
@@ -24,8 +23,8 @@ namespace Tests.Home
             BuildHome();
             ModalWindowHandler modal = ModalWindowHandler.Instance;
 
-            Assert.True(Host.RunUntil(() => Showing(modal.cancelOkWindow) != null));
-            Assert.Equal(L("update_available"), Message(modal.cancelOkWindow, "title"));
+            Assert.True(Host.RunUntil(() => Shown(modal.cancelOkWindow) != null));
+            Assert.Equal(L("update_available"), StartScene.Message(modal.cancelOkWindow, "title"));
             modal.Accept();
             Assert.True(Host.RunUntil(() => Host.OpenedUrls.Count > 0));
             Assert.Equal(new[] { Utils.win_exe }, Host.OpenedUrls);
@@ -39,7 +38,7 @@ namespace Tests.Home
             HMainHandler main = BuildHome();
 
             Assert.True(Host.RunUntil(() => StartedUp(main)));
-            Assert.Null(Showing(ModalWindowHandler.Instance.cancelOkWindow));
+            Assert.Null(Shown(ModalWindowHandler.Instance.cancelOkWindow));
         }
 
         [Fact]
@@ -49,7 +48,7 @@ namespace Tests.Home
 
             Assert.True(Host.RunUntil(() => StartedUp(main)));
             Assert.Contains("Cannot connect to destination host", Host.Errors);
-            Assert.Null(Showing(ModalWindowHandler.Instance.cancelOkWindow));
+            Assert.Null(Shown(ModalWindowHandler.Instance.cancelOkWindow));
         }
     }
 }

@@ -1,8 +1,10 @@
 using com.pelvania.common.localization;
+using com.pelvania.common.server;
 using com.pelvania.common.utils;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 
 namespace com.pelvania.multimedia
@@ -118,8 +120,8 @@ namespace com.pelvania.multimedia
         /// </summary>
         public bool DeleteElementFromDDBB(string _name)
         {
-            common.server.ArchiveContent[] items = Data.Archive.items;
-            int index = System.Array.FindIndex(items, (item) => item.id.ToString() == _name);
+            List<ArchiveContent> items = new List<ArchiveContent>(Data.Archive.items);
+            int index = items.FindIndex((item) => item.id.ToString() == _name);
             if (index == -1)
             {
                 return false;
@@ -134,9 +136,8 @@ namespace com.pelvania.multimedia
                 File.Delete(thumbnail);
             }
 
-            System.Collections.Generic.List<common.server.ArchiveContent> kept = new System.Collections.Generic.List<common.server.ArchiveContent>(items);
-            kept.RemoveAt(index);
-            Data.Archive.items = kept.ToArray();
+            items.RemoveAt(index);
+            Data.Archive.items = items.ToArray();
             // Saving also refreshes the per-type lists that the grid is filled from.
             Data.SaveArchive();
             return true;
