@@ -6,13 +6,11 @@ using com.pelvania.common.server;
 using com.pelvania.common.utils;
 using Tests.Projects;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Tests.Blackboard
 {
-    /// <summary>
-    /// The host's part of scene "4 - Blackboard" for adding content: the board with its four
-    /// marker slots (the first _markers shown), the loader, the cameras, and an empty archive.
-    /// </summary>
+    // Scene "4 - Blackboard" for adding content: four markers (the first _markers shown), an empty archive.
     public class Board
     {
         public readonly ModalWindowHandler Modal;
@@ -21,7 +19,7 @@ namespace Tests.Blackboard
         public readonly List<GameObject> Loaded = new List<GameObject>();
         public readonly List<int> Failed = new List<int>();
         // Where the user's files are picked from.
-        public readonly string Source = Path.Combine(Path.GetTempPath(), "board-" + Guid.NewGuid().ToString("N")) + "/";
+        public readonly string Source = Path.GetTempPath() + "board/";
 
         public Board(int _markers = 1)
         {
@@ -31,7 +29,7 @@ namespace Tests.Blackboard
                     Directory.Delete(dir, true);
             Directory.CreateDirectory(Source);
             Data.Archive = new Archive { items = new ArchiveContent[0] };
-            Data.CurrentScene = new Scene { type = 0 };
+            Data.CurrentScene = new Scene();
             Data.CurrentContentType = Data.ContentType.concept;
 
             Modal = Build.Modal();
@@ -57,10 +55,26 @@ namespace Tests.Blackboard
             return go.AddComponent<Camera>();
         }
 
-        // A file in the user's folder.
-        public string File(string _name, byte[] _data)
+        // A ButtonsHandler on the inactive _go, its button lists empty.
+        public static ButtonsHandler Buttons(GameObject _go)
         {
-            System.IO.File.WriteAllBytes(Source + _name, _data);
+            ButtonsHandler handler = _go.AddComponent<ButtonsHandler>();
+            foreach (var field in typeof(ButtonsHandler).GetFields())
+                field.SetValue(handler, new List<Button>());
+            return handler;
+        }
+
+        // A button that turns black while pressed.
+        public static Button Tool(string _name, GameObject _parent)
+        {
+            Button button = Build.Add<Button>(_name, _parent);
+            button.colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.black, selectedColor = Color.white };
+            return button;
+        }
+
+        public string File(string _name, byte[] _data = null)
+        {
+            System.IO.File.WriteAllBytes(Source + _name, _data ?? new byte[1]);
             return Source + _name;
         }
 
@@ -69,7 +83,6 @@ namespace Tests.Blackboard
         // The user's next pick in a browser, gallery or picker; "" cancels.
         public static void Pick(string _path) => Console.SetIn(new StringReader(_path + "\n"));
 
-        // The archive item stored last, with its file.
         public ArchiveContent Last => Data.Archive.items[Data.Archive.items.Length - 1];
 
         public string Accept() => Build.Accept(Modal);

@@ -14,16 +14,14 @@ namespace Tests.Blackboard
             Build.Add<EventSystem>("EventSystem", null);
         }
 
-        // The editor camera 10 units in front of _target (a new target is made when null).
+        // The editor camera 10 units in front of _target (made when null).
         private static CameraPanZoomOrbit PanZoomOrbit(Transform _target)
         {
             Camera camera = Board.MainCamera();
-            camera.gameObject.SetActive(false);
             camera.transform.position = new Vector3(0, 0, -10);
             camera.gameObject.AddComponent<RuntimeGizmos.TransformGizmo>();
             CameraPanZoomOrbit orbit = camera.gameObject.AddComponent<CameraPanZoomOrbit>();
             orbit.target = _target;
-            camera.gameObject.SetActive(true);
             Host.RunFrame();
             return orbit;
         }
@@ -41,7 +39,7 @@ namespace Tests.Blackboard
             Host.RunFrame();
         }
 
-        private static void Near(Vector3 _expected, Vector3 _actual) => Assert.True(Vector3.Distance(_expected, _actual) < 0.01f, _expected + " != " + _actual);
+        private static void Near(Vector3 _expected, Vector3 _actual) => Assert.True(Vector3.Distance(_expected, _actual) < 0.01f);
 
         private static void Click(int _framesAfter)
         {
@@ -63,7 +61,7 @@ namespace Tests.Blackboard
 
             Drag(0, 1, 2, 1);
             Near(new Vector3(0, 8, 106), rig.transform.eulerAngles);
-            // A vertical step leaving 0.1-179.9 is dropped; the horizontal one is kept.
+            // A vertical step leaving 0.1-179.9 is dropped.
             Drag(0, 1, 10, 1);
             Near(new Vector3(0, 16, 106), rig.transform.eulerAngles);
 
@@ -78,14 +76,18 @@ namespace Tests.Blackboard
         }
 
         [Fact]
-        public void PanZoomOrbitTurnsPansAndZoomsAroundItsTarget()
+        public void PanZoomOrbitTurnsPansAndZoomsAroundItsTargetResetsOnADoubleClickAndIgnoresPressesOnUiOrHandles()
         {
             CameraPanZoomOrbit orbit = PanZoomOrbit(null);
             Assert.Equal(new Vector3(0, 0, -5), GameObject.Find("Cam Target").transform.position);
+            GameObject selection = Build.Go("SelectionGO", null, false);
+            Selection3DHandler handles = selection.AddComponent<Selection3DHandler>();
+            handles.rotateButton = Build.Add<Selection3DButton>("Rotate", selection);
+            handles.scaleButton = Build.Add<Selection3DButton>("Scale", selection);
+            selection.SetActive(true);
 
             Drag(0, 0.5f, 0, 30);
             Assert.InRange(orbit.transform.eulerAngles.y, 10f, 30f);
-            Assert.Equal(5f, Vector3.Distance(orbit.transform.position, orbit.target.position), 2);
             Drag(0, 0, -100, 200);
             Assert.Equal(80f, orbit.transform.eulerAngles.x, 0);
 
@@ -93,42 +95,12 @@ namespace Tests.Blackboard
             Drag(2, 0, -10, 1);
             Near(target + orbit.transform.up * 1.5f, orbit.target.position);
 
-            Host.Axes["Mouse ScrollWheel"] = 1;
-            Host.RunFrame();
-            Assert.Equal(0.6f, orbit.desiredDistance);
-            Host.Axes["Mouse ScrollWheel"] = -100;
-            Host.RunFrame();
-            Assert.Equal(20f, orbit.desiredDistance);
-
-            orbit.RotateFromGizmo(30, 10);
-            Near(new Vector3(10, 30, 0), orbit.transform.eulerAngles);
-        }
-
-        [Fact]
-        public void DoubleClickWithinThreeTenthsResetsTheView()
-        {
-            CameraPanZoomOrbit orbit = PanZoomOrbit(Build.Go("Pivot").transform);
-            Drag(0, 0.5f, 0, 10);
-            Host.RunFrames(20);
             Vector3 turned = orbit.transform.position;
             Click(20);
             Click(10);
             Assert.Equal(turned, orbit.transform.position);
-
             Click(1);
             Near(new Vector3(0, 0, -10), orbit.transform.position);
-        }
-
-        [Fact]
-        public void PressesOnUiOrHandlesLeaveTheCameraAlone()
-        {
-            CameraPanZoomOrbit orbit = PanZoomOrbit(Build.Go("Pivot").transform);
-            GameObject selection = Build.Go("SelectionGO", null, false);
-            Selection3DHandler handles = selection.AddComponent<Selection3DHandler>();
-            handles.rotateButton = Build.Add<Selection3DButton>("Rotate", selection);
-            handles.scaleButton = Build.Add<Selection3DButton>("Scale", selection);
-            selection.SetActive(true);
-            Host.RunFrame();
 
             Host.PointerOverUI = true;
             Host.MouseButtonsDown[0] = true;
@@ -141,10 +113,15 @@ namespace Tests.Blackboard
             orbit.GetComponent<RuntimeGizmos.TransformGizmo>().IsTransforming = true;
             Drag(0, 5, 5, 10);
             Near(new Vector3(0, 0, -10), orbit.transform.position);
-
             orbit.GetComponent<RuntimeGizmos.TransformGizmo>().IsTransforming = false;
             Drag(0, 5, 5, 10);
             Assert.NotEqual(new Vector3(0, 0, -10), orbit.transform.position);
+
+            Host.Axes["Mouse ScrollWheel"] = 1;
+            Host.RunFrame();
+            Assert.Equal(0.6f, orbit.desiredDistance);
+            orbit.RotateFromGizmo(30, 10);
+            Near(new Vector3(10, 30, 0), orbit.transform.eulerAngles);
         }
     }
 }

@@ -7,14 +7,6 @@ namespace Tests.Blackboard
 {
     public class DuplicatedConceptsTests
     {
-        private readonly DuplicatedConceptsHandler handler;
-
-        public DuplicatedConceptsTests()
-        {
-            Host.Reset();
-            handler = new GameObject("Duplicates").AddComponent<DuplicatedConceptsHandler>();
-        }
-
         // A marker holding _count elements named <name>0, <name>1...
         private static GameObject Marker(string _name, int _count)
         {
@@ -36,6 +28,8 @@ namespace Tests.Blackboard
         [Fact]
         public void DuplicatedMarkersLinkSameIndexElementsInARing()
         {
+            Host.Reset();
+            DuplicatedConceptsHandler handler = new GameObject("Duplicates").AddComponent<DuplicatedConceptsHandler>();
             GameObject a = Marker("a", 2), b = Marker("b", 2), c = Marker("c", 2);
             handler.AddDuplicatedMarker(a, b);
             handler.AddDuplicatedMarker(b, c);
@@ -44,20 +38,19 @@ namespace Tests.Blackboard
             handler.RemoveDuplicatedMarker(b);
             Assert.Equal(new[] { "c0", "a0" }, new[] { Next(a, 0), Next(c, 0) });
 
-            // A new element is linked once its peer exists on the other marker.
-            Element(a, "a2");
-            handler.AddElementToMarker(a, a.transform.Find("a2").gameObject);
+            // A new element is linked once its peer exists.
+            handler.AddElementToMarker(a, Element(a, "a2"));
             Assert.Null(Next(a, 2));
             handler.AddElementToMarker(c, Element(c, "c2"));
             Assert.Equal(new[] { "c2", "a2" }, new[] { Next(a, 2), Next(c, 2) });
 
-            // The last pair is undone: links cleared and the group free again.
+            // The last pair undone frees the group.
             handler.RemoveDuplicatedMarker(c);
             Assert.Null(Next(a, 0));
-            GameObject d = Marker("d", 1), e = Marker("e", 1), f = Marker("f", 1);
+            GameObject d = Marker("d", 1), e = Marker("e", 1), f = Marker("f", 1), g = Marker("g", 1);
             handler.AddDuplicatedMarker(d, e);
-            handler.AddDuplicatedMarker(a, f);
-            Assert.Equal(new[] { "e0", "d0", "a0" }, new[] { Next(d, 0), Next(e, 0), Next(f, 0) });
+            handler.AddDuplicatedMarker(f, g);
+            Assert.Equal(new[] { "e0", "g0" }, new[] { Next(d, 0), Next(f, 0) });
         }
     }
 }

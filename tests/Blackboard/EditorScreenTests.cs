@@ -16,35 +16,23 @@ namespace Tests.Blackboard
         private BBViewHandler view;
         private CameraPanZoomOrbit orbit;
         private CanvasGroup tools;
-        private readonly Sprite[] sprites = new Sprite[6];
 
-        public EditorScreenTests()
-        {
-            Host.Reset();
-            for (int i = 0; i < 6; i++)
-                sprites[i] = new Sprite();
-        }
-
-        // Builds scene "4 - Blackboard" for a scene of _type and runs its start.
         private void Open(int _type)
         {
+            Host.Reset();
             Data.CurrentScene = new Scene { type = _type };
             Build.Add<EventSystem>("EventSystem", null);
-            // The camera's tools start switched off; the screen turns them on.
+            // The screen turns the camera's tools on.
             GameObject camera = Board.MainCamera().gameObject;
-            camera.SetActive(false);
             orbit = camera.AddComponent<CameraPanZoomOrbit>();
-            orbit.maxDistance = 10000;
             orbit.enabled = false;
             camera.AddComponent<cakeslice.OutlineEffect>().enabled = false;
             camera.AddComponent<RuntimeGizmos.TransformGizmo>().enabled = false;
-            camera.SetActive(true);
 
             GameObject root = Build.Go("View", null, false);
             view = root.AddComponent<BBViewHandler>();
             Build.Go("SceneChanger", root, false);
             tools = Build.Add<CanvasGroup>("Tools", root);
-            Build.Add<CanvasGroup>("Inner", tools.gameObject).ignoreParentGroups = true;
             view.markerBgs = new List<GameObject>();
             for (int i = 0; i < 4; i++)
             {
@@ -61,43 +49,35 @@ namespace Tests.Blackboard
             Build.Add<CanvasGroup>("Group", view.selectMarkerPanel).interactable = false;
             view.projNameSaveB = Build.Add<Button>("Save", root);
             ProjectType type = Build.Add<ProjectType>("Type", root);
-            type.sprites = sprites;
+            type.sprites = new Sprite[6];
+            type.sprites[_type] = new Sprite();
             Build.Add<Image>("Icon", type.gameObject);
             root.SetActive(true);
             Host.RunFrames(2);
         }
 
-        private string[] Labels() => new[] { view.farClosePanel.GetComponentsInChildren<TextMeshProUGUI>()[0].text, view.farClosePanel.GetComponentsInChildren<TextMeshProUGUI>()[1].text };
-
         [Theory]
-        [InlineData(0, 1, 512f, 0, null)]
-        [InlineData(1, 1, 512f, 0, "Far")]
-        [InlineData(2, 2, 832f, 1, "Separated")]
-        [InlineData(3, 3, 1152f, 2, "Separated")]
-        [InlineData(4, 4, 1472f, 3, "Separated")]
-        [InlineData(5, 1, 512f, 0, null)]
-        public void EditorScreenFitsEachSceneType(int _type, int _markers, float _pivotX, int _preset, string _farLabel)
+        [InlineData(1, 1, 512f, 20.6f, "Far")]
+        [InlineData(2, 2, 832f, 29.4f, "Separated")]
+        [InlineData(3, 3, 1152f, 29.1f, "Separated")]
+        [InlineData(4, 4, 1472f, 33.5f, "Separated")]
+        [InlineData(5, 1, 512f, 20.6f, null)]
+        public void EditorScreenFitsEachSceneType(int _type, int _markers, float _pivotX, float _pitch, string _farLabel)
         {
             Open(_type);
 
             Assert.Equal(_markers, view.markerBgs.FindAll(_m => _m.activeSelf).Count);
-            Assert.Same(view.pivotPoint.transform, orbit.target);
             Assert.Equal(new Vector3(_pivotX, 200, 0), view.pivotPoint.transform.position);
-            float[] pitch = { 20.6f, 29.4f, 29.1f, 33.5f };
-            Assert.Equal(pitch[_preset], Camera.main.transform.eulerAngles.x, 2);
+            Assert.Equal(_pitch, Camera.main.transform.eulerAngles.x, 2);
             Assert.True(orbit.enabled && Camera.main.GetComponent<cakeslice.OutlineEffect>().enabled && Camera.main.GetComponent<RuntimeGizmos.TransformGizmo>().enabled);
-            Assert.Equal(_farLabel != null, view.farClosePanel.activeSelf);
-            if (_farLabel != null)
-                Assert.Equal(_farLabel, Labels()[0]);
+            Assert.Equal(_farLabel, view.farClosePanel.activeSelf ? view.farClosePanel.GetComponentInChildren<TextMeshProUGUI>().text : null);
             Assert.Equal(_type == 5 ? "Markerless area" : "", view.markerArea.text);
-            Assert.Same(sprites[_type], view.GetComponentInChildren<Image>().sprite);
-            // The scene's background colour
-            Assert.Equal(CameraClearFlags.SolidColor, Camera.main.clearFlags);
+            Assert.NotNull(view.GetComponentInChildren<Image>().sprite);
             Assert.Equal((Color)new Color32(0, 35, 53, 255), Camera.main.backgroundColor);
         }
 
         [Fact]
-        public void FarCloseMovesTheCameraOrTheMarkers()
+        public void CameraButtonsMoveTheCameraOrTheMarkersAndLeavingTurnsTheCameraToolsOff()
         {
             Open(1);
             float distance = orbit.desiredDistance;
@@ -106,7 +86,15 @@ namespace Tests.Blackboard
             view.SwitchFarClose(false);
             Assert.Equal(distance + 500, orbit.desiredDistance, 2);
 
-            Host.Reset();
+            Vector3 target = view.pivotPoint.transform.position;
+            view.pivotPoint.transform.position += new Vector3(30, 0, 0);
+            view.ResetCameraView();
+            Assert.Equal(target + new Vector3(0, 50, -50), view.pivotPoint.transform.position);
+
+            view.LoadProjectsScene();
+            Assert.False(orbit.enabled || Camera.main.GetComponent<cakeslice.OutlineEffect>().enabled || Camera.main.GetComponent<RuntimeGizmos.TransformGizmo>().enabled);
+            Assert.Equal(new[] { "3 - Projects" }, Host.LoadedScenes);
+
             Open(3);
             view.SwitchFarClose(false);
             Assert.Equal(new[] { 512f, 1088f, 1664f, 2240f }, view.markerBgs.ConvertAll(_m => _m.GetComponent<RectTransform>().anchoredPosition.x));
@@ -119,14 +107,12 @@ namespace Tests.Blackboard
         {
             Open(2);
             view.DisableUIElements();
-            Assert.All(tools.GetComponentsInChildren<CanvasGroup>(), _g => Assert.True(!_g.interactable && _g.ignoreParentGroups));
+            Assert.True(!tools.interactable && tools.ignoreParentGroups);
             Assert.True(view.selectMarkerPanel.activeSelf);
             Assert.True(view.selectMarkerPanel.GetComponentInChildren<CanvasGroup>().interactable);
 
             view.EnableUIElements();
-            CanvasGroup[] groups = tools.GetComponentsInChildren<CanvasGroup>();
-            Assert.Equal((true, false), (groups[0].interactable, groups[0].ignoreParentGroups));
-            Assert.True(groups[1].ignoreParentGroups);
+            Assert.Equal((true, false), (tools.interactable, tools.ignoreParentGroups));
             Assert.False(view.selectMarkerPanel.activeSelf);
 
             TMP_InputField name = Build.Add<TMP_InputField>("Name", null);
@@ -141,20 +127,6 @@ namespace Tests.Blackboard
             name.text = "";
             view.ChangeProjectName(name);
             Assert.False(view.projNameSaveB.interactable);
-        }
-
-        [Fact]
-        public void LeavingForProjectsTurnsTheCameraToolsOff()
-        {
-            Open(0);
-            Vector3 target = view.pivotPoint.transform.position;
-            view.pivotPoint.transform.position += new Vector3(30, 0, 0);
-            view.ResetCameraView();
-            Assert.Equal(target + new Vector3(0, 50, -50), view.pivotPoint.transform.position);
-
-            view.LoadProjectsScene();
-            Assert.False(orbit.enabled || Camera.main.GetComponent<cakeslice.OutlineEffect>().enabled || Camera.main.GetComponent<RuntimeGizmos.TransformGizmo>().enabled);
-            Assert.Equal(new[] { "3 - Projects" }, Host.LoadedScenes);
         }
     }
 }

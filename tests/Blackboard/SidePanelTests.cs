@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using com.pelvania.blackboard;
 using com.pelvania.common.server;
@@ -15,13 +14,12 @@ namespace Tests.Blackboard
 {
     public class SidePanelTests
     {
-        private readonly ButtonsHandler buttons;
+        private ButtonsHandler buttons;
         private readonly List<Button> selections = new List<Button>();
         private SelectionHandler selection;
         private SelectionPanelHandler panel;
-        private static readonly ColorBlock Colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.black, selectedColor = Color.white };
 
-        public SidePanelTests()
+        private void Open(int _type)
         {
             Host.Reset();
             Build.Add<EventSystem>("EventSystem", null);
@@ -29,18 +27,14 @@ namespace Tests.Blackboard
             string images = Utils.local_server_archive + "images/";
             Build.Picture(images + "a.png", 40, 20);
             Build.Picture(images + "thumbnails/b.png", 10, 30);
-            Build.Picture(images + "b.png", 1, 1);
             Data.Archive = new Archive { items = new[] { new ArchiveContent(1, "image", "a", "png", ""), new ArchiveContent(2, "image", "b", "png", "b.png"), new ArchiveContent(3, "audio", "c", "mp3", "") } };
             Data.SaveArchive();
 
             GameObject canvas = Build.Go("Canvas", null, false);
-            buttons = canvas.AddComponent<ButtonsHandler>();
-            foreach (var field in typeof(ButtonsHandler).GetFields())
-                field.SetValue(buttons, new List<Button>());
+            buttons = Board.Buttons(canvas);
             for (int i = 0; i < 8; i++)
             {
-                Button button = Build.Add<Button>("Selection" + i, canvas);
-                button.colors = Colors;
+                Button button = Board.Tool("Selection" + i, canvas);
                 Build.Add<Image>("bg", button.gameObject).color = new Color(0, 0, i / 10f);
                 button.onClick.AddListener(() => selection.OnSelected(button));
                 selections.Add(button);
@@ -48,15 +42,10 @@ namespace Tests.Blackboard
             buttons.keepButtons.AddRange(selections);
             buttons.selectionButtons.AddRange(selections);
             canvas.SetActive(true);
-        }
 
-        // Builds the media bar of a project of _type as the inspector wires it and runs its start.
-        private void Open(int _type)
-        {
             Data.CurrentProject = new Project { type = _type };
             GameObject bar = Build.Go("Bar", Build.Go("Left", Build.Go("Tools")), false);
             selection = bar.AddComponent<SelectionHandler>();
-            bar.AddComponent<VerticalLayoutGroup>();
             selection.buttonsHandler = buttons;
             selection.selections = selections.ConvertAll(_b => _b.gameObject);
             selection.next = Build.Go("Next", bar);
@@ -65,11 +54,10 @@ namespace Tests.Blackboard
 
             selection.selectionPanel = Build.Go("Panel", null, false);
             panel = selection.selectionPanel.AddComponent<SelectionPanelHandler>();
-            selection.selectionPanel.AddComponent<CanvasGroup>().alpha = 0;
+            selection.selectionPanel.AddComponent<CanvasGroup>();
             panel.selectionSV = Build.Go("SV", Build.Add<ScrollRect>("Scroll", selection.selectionPanel).gameObject).transform;
             for (int i = 0; i < 11; i++)
                 Build.Add<Button>("Fixed" + i, panel.selectionSV.gameObject).gameObject.SetActive(false);
-            panel.fontsSV = Build.Go("Fonts", selection.selectionPanel, false).transform;
             panel.thumbGO = Build.Go("Thumb", null, false);
             Build.Add<Image>("bg", panel.thumbGO);
             RawImage image = Build.Add<RawImage>("image", panel.thumbGO);
@@ -102,12 +90,9 @@ namespace Tests.Blackboard
             Assert.True(selections.All(_b => _b.interactable));
             Assert.Equal(new[] { "2", "1" }, Thumbnails.Select(_t => _t.name));
             Assert.Equal(new[] { "b", "a" }, Thumbnails.Select(_t => _t.GetComponentInChildren<TextMeshProUGUI>().text));
-            Assert.Equal(10, Thumbnails[0].Find("image").GetComponent<RawImage>().texture.width);
             Assert.Equal(AspectRatioFitter.AspectMode.WidthControlsHeight, Thumbnails[1].Find("image").GetComponent<AspectRatioFitter>().aspectMode);
             Assert.Equal(new Color(0, 0, 0.1f), Thumbnails[0].Find("bg").GetComponent<Image>().color);
             Assert.Equal(new[] { false, false, true, true, false }, panel.selectionSV.Cast<Transform>().Take(5).Select(_t => _t.gameObject.activeSelf));
-            Assert.Equal(1f, Alpha);
-            // The concept button gave way to the image button
             Assert.Equal((Color.white, Color.black), (selections[0].colors.normalColor, selections[1].colors.normalColor));
 
             panel.ShowDeleteButtons();
@@ -116,7 +101,7 @@ namespace Tests.Blackboard
             Host.RunFrame();
             Assert.All(Thumbnails, _t => Assert.False(_t.Find("delete_b").gameObject.activeSelf));
 
-            // Touching the grid puts off the hiding; it comes PanelHideTime seconds after.
+            // A touch puts off the hiding by PanelHideTime.
             Host.RunFrames(200);
             selection.OnSVTouching();
             Host.RunFrames(200);

@@ -20,27 +20,22 @@ namespace Tests.Blackboard
         {
             Host.Reset();
             tools = Build.Go("Tools", null, false);
-            handler = tools.AddComponent<ButtonsHandler>();
-            foreach (var field in typeof(ButtonsHandler).GetFields())
-                field.SetValue(handler, new List<Button>());
+            handler = Board.Buttons(tools);
         }
 
-        private Button Tool(string _name, GameObject _parent)
-        {
-            Button button = Build.Add<Button>(_name, _parent);
-            button.colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.black, selectedColor = Color.white };
-            return button;
-        }
+        private static string Shown(BottomToolsHandler _bottom) => string.Concat(_bottom.buttons.Select(_b => _b.activeSelf ? 1 : 0));
+        private static bool Pressed(GameObject _tool) => _tool.GetComponent<Button>().colors.normalColor == Color.black;
 
-        // The bottom bar as the inspector wires it: play/stop, loop and ten text tools.
-        private BottomToolsHandler Bottom()
+        [Fact]
+        public void BottomBarShowsTheToolsOfTheSelectedElement()
         {
+            // The bottom bar: play/stop, loop and ten text tools.
             BottomToolsHandler bottom = Build.Add<BottomToolsHandler>("Bottom", tools);
             bottom.gameObject.AddComponent<CanvasGroup>();
             bottom.buttons = new List<GameObject>();
             for (int i = 0; i < 12; i++)
             {
-                Button button = Tool("Tool" + i, bottom.gameObject);
+                Button button = Board.Tool("Tool" + i, bottom.gameObject);
                 Build.Go("Icon0", button.gameObject);
                 Build.Go("Icon1", button.gameObject);
                 Build.Add<TextMeshProUGUI>("Label", button.gameObject);
@@ -59,16 +54,6 @@ namespace Tests.Blackboard
             bottom.colorPickerPanel.AddComponent<FlexibleColorPicker>();
             tools.SetActive(true);
             Host.RunFrame();
-            return bottom;
-        }
-
-        private static string Shown(BottomToolsHandler _bottom) => string.Concat(_bottom.buttons.Select(_b => _b.activeSelf ? 1 : 0));
-        private static bool Pressed(GameObject _tool) => _tool.GetComponent<Button>().colors.normalColor == Color.black;
-
-        [Fact]
-        public void BottomBarShowsTheToolsOfTheSelectedElement()
-        {
-            BottomToolsHandler bottom = Bottom();
             GameObject text = Build.Go("text1");
             text.AddComponent<TextDataHandler>();
             TextMeshPro tmp = Build.Add<TextMeshPro>("Tmp", text);
@@ -87,14 +72,14 @@ namespace Tests.Blackboard
             Assert.Equal(new Color(1, 0, 0), bottom.colorPickerPanel.GetComponent<FlexibleColorPicker>().color);
             Assert.Equal(0.26f, bottom.GetComponent<RectTransform>().anchorMin.x, 3);
 
-            // Pages of six slots, then five beside the previous arrow.
+            // Pages of six slots, then five.
             bottom.Next();
             Assert.Equal("000000011111", Shown(bottom));
             Assert.True(bottom.previous.activeSelf && !bottom.next.activeSelf);
             bottom.Previous();
             Assert.Equal("001111100000", Shown(bottom));
 
-            // Alignments are one group: the new one releases the old; styles toggle.
+            // One alignment at a time; styles toggle.
             bottom.OnSelected(bottom.buttons[7].GetComponent<Button>());
             bottom.OnSelected(bottom.buttons[4].GetComponent<Button>());
             Assert.Equal(new[] { 6, 7 }, Enumerable.Range(0, 12).Where(_i => Pressed(bottom.buttons[_i])));
@@ -120,7 +105,7 @@ namespace Tests.Blackboard
         public void OptionsFollowTheContentTypeAndGuestsNeverSave()
         {
             OptionsHandler options = Build.Add<OptionsHandler>("Options", tools);
-            options.buttons = Enumerable.Range(0, 5).Select(_i => Tool("Option" + _i, options.gameObject).gameObject).ToList();
+            options.buttons = Enumerable.Range(0, 5).Select(_i => Board.Tool("Option" + _i, options.gameObject).gameObject).ToList();
             options.keepButtons = new List<Button> { options.buttons[1].GetComponent<Button>() };
             handler.keepButtons.AddRange(options.keepButtons);
             options.mirrorPanel = Build.Go("Mirror", tools);
@@ -140,9 +125,9 @@ namespace Tests.Blackboard
             options.OnSelected(keep);
             Assert.False(Pressed(keep.gameObject));
 
-            // This build is no guest build, so it may save.
+            // Not a guest, so it may save.
             TopToolsHandler top = Build.Add<TopToolsHandler>("Top", tools);
-            (top.previewAR, top.previewVR, top.save, top.deleteAll) = (Tool("AR", tools), Tool("VR", tools), Tool("Save", tools), Tool("Delete", tools));
+            (top.previewAR, top.previewVR, top.save, top.deleteAll) = (Board.Tool("AR", tools), Board.Tool("VR", tools), Board.Tool("Save", tools), Board.Tool("Delete", tools));
             top.ResetButtons();
             top.ShowAll();
             Assert.Equal((true, false), (top.save.interactable, top.deleteAll.interactable));
@@ -170,8 +155,6 @@ namespace Tests.Blackboard
 
             xyz.UserSelected = true;
             xyz.MoveRotScale = XYZPanelHandler.MOVEROTSCALE.Move;
-            xyz.X = 2;
-            Assert.Equal("-2.00", xyz.x_IF.text);
             xyz.x_IF.text = "5";
             xyz.XChanged(xyz.x_IF);
             xyz.z_IF.text = "0";

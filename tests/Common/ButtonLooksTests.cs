@@ -6,12 +6,11 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    /// <summary>
-    /// J24: the button classes colour themselves for each state.
-    /// </summary>
+    // J24: the button classes colour themselves for each state.
     public class ButtonLooksTests
     {
         private static readonly Color Normal = new Color(1, 0, 0, 1);
@@ -23,169 +22,109 @@ namespace Tests.Common
         public ButtonLooksTests()
         {
             Host.Reset();
-            UiScene.MakeEventSystem();
+            MakeEventSystem();
         }
 
-        private static ColorBlock Block()
-        {
-            ColorBlock block = ColorBlock.defaultColorBlock;
-            block.normalColor = Normal;
-            block.highlightedColor = Highlighted;
-            block.pressedColor = Pressed;
-            block.selectedColor = Selected;
-            block.disabledColor = Disabled;
-            return block;
-        }
-
-        // A button as the scene holds it: parent, then the graphic with the button, then the label.
+        // Parent, then the graphic with the button and its label.
         private static T MakeButton<T>(GameObject _parent, out Image _graphic, out TextMeshProUGUI _label) where T : Button
         {
-            GameObject graphic = UiScene.Make("Graphic", _parent);
+            GameObject graphic = Make("Graphic", _parent);
             _graphic = graphic.AddComponent<Image>();
-            _label = UiScene.Make("Label", _parent).AddComponent<TextMeshProUGUI>();
+            _label = Make("Label", graphic).AddComponent<TextMeshProUGUI>();
             T button = graphic.AddComponent<T>();
-            button.colors = Block();
+            button.colors = new ColorBlock { normalColor = Normal, highlightedColor = Highlighted, pressedColor = Pressed, selectedColor = Selected, disabledColor = Disabled };
             return button;
         }
 
         [Fact]
-        public void UIButtonTintsGraphicAndLabelAsThePointerAndInteractableChange()
+        public void UIButtonTintsGraphicAndLabelAsThePointerAndInteractableChange_OnlyWhileActiveAndOnlyWithColorTint()
         {
-            UIButton button = MakeButton<UIButton>(UiScene.Make("Button"), out Image graphic, out TextMeshProUGUI label);
-            Assert.Equal(Normal, graphic.color);
-
-            button.OnPointerEnter(UiScene.Pointer());
-            Assert.Equal(Highlighted, graphic.color);
-            Assert.Equal(Highlighted, label.color);
-
-            button.OnPointerDown(UiScene.Pointer());
+            UIButton button = MakeButton<UIButton>(Make("Button"), out Image graphic, out TextMeshProUGUI label);
+            button.OnPointerEnter(Pointer());
+            Assert.Equal((Highlighted, Highlighted), (graphic.color, label.color));
+            button.OnPointerDown(Pointer());
             Assert.Equal(Pressed, label.color);
-
-            button.OnPointerUp(UiScene.Pointer());
+            button.OnPointerUp(Pointer());
             Assert.Equal(Selected, graphic.color);
-
             button.interactable = false;
+            Assert.Equal((Disabled, Disabled), (graphic.color, label.color));
+
+            button.transform.parent.gameObject.SetActive(false);
+            button.interactable = true;
             Assert.Equal(Disabled, graphic.color);
-            Assert.Equal(Disabled, label.color);
-        }
-
-        [Fact]
-        public void UIButtonTintsOnlyWhileActiveAndOnlyWithColorTint()
-        {
-            GameObject parent = UiScene.Make("Button", null, false);
-            UIButton button = MakeButton<UIButton>(parent, out Image graphic, out TextMeshProUGUI label);
-            button.interactable = false;
-            Assert.Equal(Color.white, graphic.color);
-
-            parent.SetActive(true);
-            Assert.Equal(Disabled, label.color);
-
+            button.transform.parent.gameObject.SetActive(true);
+            Assert.Equal(Normal, label.color);
             Assert.Throws<NotSupportedException>(() => button.transition = Selectable.Transition.SpriteSwap);
         }
 
         [Fact]
-        public void UICircleButtonShowsItsIndicatorWhilePressedOrSelectedUnlessHome()
+        public void UICircleButtonShowsItsIndicatorWhilePressedOrSelectedUnlessHome_SelectionAndToolsButtonsTintTheirParent()
         {
-            GameObject parent = UiScene.Make("Circle");
-            Image indicator = UiScene.Make("Indicator", parent, false).AddComponent<Image>();
+            GameObject parent = Make("Circle");
+            Image indicator = Make("Indicator", parent, false).AddComponent<Image>();
             UICircleButton button = MakeButton<UICircleButton>(parent, out Image graphic, out TextMeshProUGUI label);
 
             button.Select();
             Assert.True(indicator.gameObject.activeSelf);
-            Assert.Equal(Selected, graphic.color);
-            Assert.Equal(Highlighted, indicator.color);
-            Assert.Equal(Highlighted, label.color);
+            Assert.Equal((Selected, Highlighted, Highlighted), (graphic.color, indicator.color, label.color));
 
             EventSystem.current.SetSelectedGameObject(null);
             Assert.False(indicator.gameObject.activeSelf);
             Assert.Equal(Normal, label.color);
 
             button.homeButton = true;
-            button.OnPointerDown(UiScene.Pointer());
+            button.OnPointerDown(Pointer());
             Assert.False(indicator.gameObject.activeSelf);
             Assert.Equal(Normal, graphic.color);
-        }
 
-        [Fact]
-        public void SelectionAndToolsButtonsTintTheirParentAndToolsBgTakesTheTextColour()
-        {
-            GameObject selectionParent = UiScene.Make("Selection");
+            GameObject selectionParent = Make("Selection");
             Image selectionBack = selectionParent.AddComponent<Image>();
             SelectionButton selection = MakeButton<SelectionButton>(selectionParent, out Image selectionGraphic, out _);
-            selection.OnPointerEnter(UiScene.Pointer());
-            Assert.Equal(Highlighted, selectionBack.color);
-            Assert.Equal(Highlighted, selectionGraphic.color);
+            selection.OnPointerEnter(Pointer());
+            Assert.Equal((Highlighted, Highlighted), (selectionBack.color, selectionGraphic.color));
 
-            GameObject toolsParent = UiScene.Make("Tools");
+            GameObject toolsParent = Make("Tools");
             Image toolsBack = toolsParent.AddComponent<Image>();
-            Image bg = UiScene.Make("bg", toolsParent).AddComponent<Image>();
+            Image bg = Make("bg", toolsParent).AddComponent<Image>();
             ToolsButton tools = MakeButton<ToolsButton>(toolsParent, out _, out TextMeshProUGUI toolsLabel);
             Assert.Equal(Pressed, bg.color);
-
-            tools.OnPointerDown(UiScene.Pointer());
-            Assert.Equal(Pressed, toolsBack.color);
-            Assert.Equal(Pressed, toolsLabel.color);
-            Assert.Equal(Normal, bg.color);
+            tools.OnPointerDown(Pointer());
+            Assert.Equal((Pressed, Pressed, Normal), (toolsBack.color, toolsLabel.color, bg.color));
         }
 
         [Fact]
-        public void SwitchButtonColoursTheClickedSideAndFiresItsEvent()
+        public void SwitchButtonColoursThePressedSideAndFiresItsEvent_NewAndSelection3DButtonsFireOnPress()
         {
-            SwitchButton switcher = UiScene.Make("Switch").AddComponent<SwitchButton>();
-            Button[] buttons = new Button[2];
-            for (int i = 0; i < 2; i++)
-            {
-                GameObject go = UiScene.Make("Button" + i);
-                go.AddComponent<Image>();
-                UiScene.Make("Label", go).AddComponent<TextMeshProUGUI>();
-                buttons[i] = go.AddComponent<Button>();
-                Button clicked = buttons[i];
-                buttons[i].onClick.AddListener(() => switcher.SwitchPressed(clicked));
-            }
+            SwitchButton switcher = Make("Switch").AddComponent<SwitchButton>();
+            Button[] buttons = { MakeButton<Button>(null, out _, out _), MakeButton<Button>(null, out _, out _) };
             switcher.button1 = buttons[0];
             switcher.button2 = buttons[1];
             switcher.enabledColor = Highlighted;
             switcher.enabledTextColor = Normal;
             switcher.disabledColor = Disabled;
             switcher.disabledTextColor = Pressed;
-            int first = 0, second = 0;
-            switcher.onFirstPressed = new UnityEvent();
-            switcher.onFirstPressed.AddListener(() => first++);
-            switcher.onSecondPressed = new UnityEvent();
-            switcher.onSecondPressed.AddListener(() => second++);
-
-            buttons[1].OnPointerClick(UiScene.Pointer());
-            Assert.Equal((0, 1), (first, second));
-            Assert.Equal(Highlighted, buttons[1].targetGraphic.color);
-            Assert.Equal(Pressed, buttons[0].GetComponentInChildren<TextMeshProUGUI>().color);
-
-            switcher.Reset();
-            Assert.Equal(Highlighted, buttons[0].targetGraphic.color);
-            Assert.Equal(Disabled, buttons[1].targetGraphic.color);
-            Assert.Equal((0, 1), (first, second));
-
-            buttons[0].OnPointerClick(UiScene.Pointer());
-            Assert.Equal((1, 1), (first, second));
-        }
-
-        [Fact]
-        public void NewButtonFiresOnPressAndSelection3DButtonOnDownAndUp()
-        {
-            NewButton newButton = UiScene.Make("New").AddComponent<NewButton>();
-            int clicks = 0;
-            newButton.onClick.AddListener(() => clicks++);
-            newButton.OnPointerEnter(UiScene.Pointer());
-            Assert.Equal(0, clicks);
-            newButton.OnPointerDown(UiScene.Pointer());
-            Assert.Equal(1, clicks);
-
-            Selection3DButton button3D = UiScene.Make("3D").AddComponent<Selection3DButton>();
             string events = "";
+            switcher.onFirstPressed = new UnityEvent();
+            switcher.onFirstPressed.AddListener(() => events += "first ");
+            switcher.onSecondPressed = new UnityEvent();
+            switcher.onSecondPressed.AddListener(() => events += "second ");
+
+            switcher.SwitchPressed(buttons[1]);
+            Assert.Equal((Highlighted, Pressed), (buttons[1].targetGraphic.color, buttons[0].GetComponentInChildren<TextMeshProUGUI>().color));
+            // Reset restores the first side's look without firing either event.
+            switcher.Reset();
+            Assert.Equal((Highlighted, Disabled), (buttons[0].targetGraphic.color, buttons[1].targetGraphic.color));
+            switcher.SwitchPressed(buttons[0]);
+
+            NewButton newButton = Make("New").AddComponent<NewButton>();
+            newButton.onClick.AddListener(() => events += "press ");
+            newButton.OnPointerDown(Pointer());
+            Selection3DButton button3D = Make("3D").AddComponent<Selection3DButton>();
             button3D.onButtonDown.AddListener(() => events += "down ");
             button3D.onButtonUp.AddListener(() => events += "up");
-            button3D.OnPointerDown(UiScene.Pointer());
-            button3D.OnPointerUp(UiScene.Pointer());
-            Assert.Equal("down up", events);
+            button3D.OnPointerDown(Pointer());
+            button3D.OnPointerUp(Pointer());
+            Assert.Equal("second first press down up", events);
         }
     }
 }

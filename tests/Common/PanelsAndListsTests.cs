@@ -1,25 +1,23 @@
-using System.Collections.Generic;
 using com.pelvania.projects;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    /// <summary>
-    /// J27: panels that close on outside clicks, check-box lists, scene buttons and the tags list.
-    /// </summary>
+    // J27: panels that close on outside clicks, check-box lists, scene buttons and the tags list.
     public class PanelsAndListsTests
     {
         public PanelsAndListsTests()
         {
             Host.Reset();
-            UiScene.MakeEventSystem();
+            MakeEventSystem();
         }
 
-        // A click that selects the object (or nothing), then the frame that sees the button down.
+        // A click that selects the object (or nothing).
         private static void Click(GameObject _selected)
         {
             EventSystem.current.SetSelectedGameObject(_selected);
@@ -30,15 +28,14 @@ namespace Tests.Common
         [Fact]
         public void TagsListKeepsItsOrderAndATrailingBlankField()
         {
-            GameObject tags = UiScene.Make("Tags");
-            GameObject template = UiScene.Make("Tag", tags, false);
+            GameObject tags = Make("Tags");
+            GameObject template = Make("Tag", tags, false);
             template.AddComponent<TMP_InputField>();
-            GameObject blank = UiScene.Make("Tag", tags);
-            blank.AddComponent<TMP_InputField>();
-            HashtagSVHandler handler = UiScene.Make("Handler").AddComponent<HashtagSVHandler>();
+            Make("Tag", tags).AddComponent<TMP_InputField>();
+            HashtagSVHandler handler = Make("Handler").AddComponent<HashtagSVHandler>();
             handler.hashtag = template;
-            List<string> published = null;
-            handler.onHashtagListUpdated.AddListener(_list => published = new List<string>(_list));
+            string published = null;
+            handler.onHashtagListUpdated.AddListener(_list => published = string.Join(" ", _list));
 
             // The field's end of edit, as the scene wires it.
             void Type(int _child, string _text)
@@ -51,15 +48,14 @@ namespace Tests.Common
 
             Type(1, "math");
             Type(2, "art");
-            Assert.Equal(new[] { "math", "art" }, published);
+            Assert.Equal("math art", published);
             Assert.Equal(4, tags.transform.childCount);
-            Assert.Equal("", tags.transform.GetChild(3).GetComponent<TMP_InputField>().text);
 
             Type(1, "music");
-            Assert.Equal(new[] { "music", "art" }, published);
+            Assert.Equal("music art", published);
 
             Type(1, "");
-            Assert.Equal(new[] { "art" }, published);
+            Assert.Equal("art", published);
             Assert.Equal(3, tags.transform.childCount);
 
             Type(2, "");
@@ -68,41 +64,48 @@ namespace Tests.Common
         }
 
         [Fact]
-        public void HideMeOnClickClosesItsPanelOnAClickThatSelectsSomethingOutside()
+        public void HideMeOnClickAndScenesUIHandlerReactOnlyToAClickThatSelectsSomethingOutside()
         {
-            GameObject panel = UiScene.Make("Panel", null, false);
-            GameObject option = UiScene.Make("Option", panel);
-            GameObject menu = UiScene.Make("Menu");
+            // The menu's panel holds the scene thumbnail and the edit and delete buttons.
+            GameObject panel = Make("Panel", null, false);
+            ScenesUIHandler handler = Make("Scenes").AddComponent<ScenesUIHandler>();
+            handler.edit = Make("Edit", panel).AddComponent<Button>();
+            handler.delete = Make("Delete", panel).AddComponent<Button>();
+            GameObject thumb = Make("Thumb", panel);
+            thumb.tag = "SceneThumb";
+            GameObject menu = Make("Menu");
             Button button = menu.AddComponent<Button>();
             HideMeOnClick hide = menu.AddComponent<HideMeOnClick>();
             hide.myPanel = panel;
             button.onClick.AddListener(() => { panel.SetActive(!panel.activeSelf); hide.SwitchButton(); });
-            GameObject elsewhere = UiScene.Make("Elsewhere");
+            GameObject elsewhere = Make("Elsewhere");
 
-            Click(menu);
-            button.OnPointerClick(UiScene.Pointer());
-            Click(option);
+            button.onClick.Invoke();
+            Click(thumb);
+            Click(handler.delete.gameObject);
             Click(null);
+            Assert.True(panel.activeSelf && handler.edit.interactable && handler.delete.interactable);
+
             Click(menu);
             Assert.True(panel.activeSelf);
+            Assert.False(handler.edit.interactable || handler.delete.interactable);
 
             Click(elsewhere);
-            Assert.False(panel.activeSelf);
-            Click(option);
+            Click(elsewhere);
             Assert.False(panel.activeSelf);
         }
 
         [Fact]
         public void MultipleSelectionShowsAndClearsEveryCheckBox()
         {
-            GameObject list = UiScene.Make("List");
-            GameObject content = UiScene.Make("Content", UiScene.Make("Viewport", UiScene.Make("Scroll", list)));
+            GameObject list = Make("List");
+            GameObject content = Make("Content", Make("Viewport", Make("Scroll", list)));
             Button[] items = new Button[3];
             Toggle[] checks = new Toggle[3];
             for (int i = 0; i < 3; i++)
             {
-                items[i] = UiScene.Make("Item" + i, content).AddComponent<Button>();
-                GameObject check = UiScene.Make("Check", items[i].gameObject, i < 2);
+                items[i] = Make("Item" + i, content).AddComponent<Button>();
+                GameObject check = Make("Check", items[i].gameObject, i < 2);
                 checks[i] = check.AddComponent<Toggle>();
                 check.AddComponent<CanvasGroup>().alpha = 0;
             }
@@ -125,24 +128,6 @@ namespace Tests.Common
             EventSystem.current.SetSelectedGameObject(items[2].gameObject);
             selection.OnSimpleClick(items[2]);
             Assert.NotNull(EventSystem.current.currentSelectedGameObject);
-        }
-
-        [Fact]
-        public void ScenesUIHandlerDisablesEditAndDeleteOnAClickElsewhere()
-        {
-            ScenesUIHandler handler = UiScene.Make("Scenes").AddComponent<ScenesUIHandler>();
-            handler.edit = UiScene.Make("Edit").AddComponent<Button>();
-            handler.delete = UiScene.Make("Delete").AddComponent<Button>();
-            GameObject thumb = UiScene.Make("Thumb");
-            thumb.tag = "SceneThumb";
-
-            Click(thumb);
-            Click(handler.delete.gameObject);
-            Click(null);
-            Assert.True(handler.edit.interactable && handler.delete.interactable);
-
-            Click(UiScene.Make("Background"));
-            Assert.False(handler.edit.interactable || handler.delete.interactable);
         }
     }
 }

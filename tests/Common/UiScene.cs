@@ -3,9 +3,7 @@ using UnityEngine.EventSystems;
 
 namespace Tests.Common
 {
-    /// <summary>
-    /// The host's part for UI tests: scene objects with a RectTransform, and pointer events.
-    /// </summary>
+    // The host's part for UI tests: scene objects with a RectTransform, and pointer events.
     internal static class UiScene
     {
         internal static GameObject Make(string _name, GameObject _parent = null, bool _active = true)

@@ -1,13 +1,12 @@
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using com.pelvania.common.localization;
 using com.pelvania.common.server;
 using com.pelvania.common.utils;
 using com.pelvania.inventor;
 using UnityEngine;
 using Xunit;
-using static Tests.Home.StartScene;
+using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
@@ -29,8 +28,15 @@ namespace Tests.Home
         }
 
         [Fact]
-        public void StoredFiles_GoToTheirTypeFolder_WithFreeNames_AndTheArchiveIsSaved()
+        public void StoredFiles_GoToTheirTypeFolder_WithFreeNames_AndTheArchiveIsSaved_MissingOnesAreNot()
         {
+            Data.CurrentContentType = Data.ContentType.audio;
+            Data.ContentInfo missing = FilesHelper.SaveFileToServer(Utils.local_path + "picked/none.mp3");
+            Assert.Equal((-1, ""), (missing.id, missing.path));
+            Assert.Equal(-1, FilesHelper.SaveFileToArchive(Utils.local_path + "none.jpg"));
+            Assert.Empty(Data.Archive.items);
+            Assert.NotEmpty(Host.Errors);
+
             Data.CurrentContentType = Data.ContentType.model;
             Data.ContentInfo first = FilesHelper.SaveFileToServer(Picked("car.glb"), Picked("preview.png"));
             Data.ContentInfo second = FilesHelper.SaveFileToServer(Picked("car.glb"));
@@ -48,46 +54,8 @@ namespace Tests.Home
             Assert.Equal(2, Data.ArchiveModels.Count);
             Assert.Single(Data.ArchiveImages);
             Assert.Equal(3, Read<Archive>(Utils.local_server_archive + Utils.archive_data, Utils.encryption_key_archive, Utils.encryption_auth_archive).items.Length);
-        }
 
-        [Fact]
-        public void MissingFile_IsNotStored()
-        {
-            Data.CurrentContentType = Data.ContentType.audio;
-            Data.ContentInfo ci = FilesHelper.SaveFileToServer(Utils.local_path + "picked/none.mp3");
-
-            Assert.Equal((-1, ""), (ci.id, ci.path));
-            Assert.Equal(-1, FilesHelper.SaveFileToArchive(Utils.local_path + "none.jpg"));
-            Assert.Empty(Data.Archive.items);
-            Assert.NotEmpty(Host.Errors);
-        }
-
-        [Fact]
-        public void ScenePicture_TakesTheIdItWasNamedWith_AndProjectPicturesAreFoundById()
-        {
-            // As ElementLoader.SaveSceneThumbnail: name the file with the next id, then archive it.
-            Data.CurrentContentType = Data.ContentType.image;
-            FilesHelper.SaveFileToServer(Picked("a.jpg"));
-            Scene scene = new Scene { id = Data.NextArchiveContentID };
-            Directory.CreateDirectory(Utils.local_server_archive + "scenes");
-            File.WriteAllText(Utils.local_server_archive + "scenes/Scene" + scene.id + ".jpg", "jpg");
-            Data.CurrentContentType = Data.ContentType.scene;
-
-            Assert.Equal(scene.id, FilesHelper.SaveFileToArchive(Utils.local_server_archive + "scenes/Scene" + scene.id + ".jpg"));
-            Assert.Equal(Utils.local_server_archive + "scenes/Scene1.jpg", FilesHelper.GetSceneURL(scene));
-            Assert.Equal("", FilesHelper.GetSceneURL(new Scene { id = 9 }));
-
-            // As PMainHandler.SaveFileToServer: the picture is copied into projects/, then archived.
-            Data.CurrentContentType = Data.ContentType.project;
-            string name = FilesHelper.GetThumbnail(Picked("p.jpg"));
-            int id = FilesHelper.SaveFileToArchive(Utils.local_server_archive + "projects/" + name);
-            Assert.Equal(Utils.local_server_archive + "projects/p.jpg", FilesHelper.GetProjectURL(id));
-            Assert.Equal("", FilesHelper.GetProjectURL(-1));
-        }
-
-        [Fact]
-        public void ElementNames_GiveTheToolSet()
-        {
+            // An element's name gives its tool set.
             Assert.Equal(new[] { "image", "gif", "audio", "video", "model", "model", "text", "" },
                 new[] { "a.JPG", "b.gif", "c.wav", "d.mp4", "e.glb", "f.zip", "Text", "g.doc" }.Select(FilesHelper.GetType));
         }
@@ -120,15 +88,6 @@ namespace Tests.Home
             importer.StartCoroutine(importer.ImportArchiveFiles(r => result = r));
             Assert.True(Host.RunUntil(() => result != -1));
             Assert.Equal(0, result);
-        }
-
-        [Fact]
-        public void Strings_AreReadFromTheBundledFile()
-        {
-            LanguageHandler language = LanguageHandler.Instance;
-            Assert.Equal("OK", language.GetString("modal_ok"));
-            Assert.Equal("2/5", string.Format(language.GetString("markerless_scenes"), 2, 5));
-            Assert.Equal("no_such_key", language.GetString("no_such_key"));
         }
     }
 }

@@ -14,17 +14,26 @@ namespace Tests.Home
     {
         public BannersTests()
         {
-            // A first run: no stored banners yet.
-            StartScene.Clean();
+            Clean();
         }
 
         [Fact]
-        public void FirstRun_CopiesTheBundledBanners_AndEachBannerShowsItsImage()
+        public void FirstRunCopiesTheBundledBanners_ServerBannersAreTakenOnlyWhenTheirVersionIsHigher()
         {
             using StandInServer server = new StandInServer();
-            HMainHandler main = BuildHome();
+            // Images i.png of i x 1 pixels; 4.png is missing, so its download fails.
+            for (int i = 1; i < 4; i++)
+            {
+                server.Write("banners/" + i + ".png", new Texture2D(i, 1).EncodeToPNG());
+            }
+            Banners served = new Banners { version = 0, items = new[] { new Banner { id = 7 } } };
+            server.Write("banners/banners.json", JsonUtility.ToJson(served));
+            // J2: the same version offers no update.
+            server.Write("version.txt", Application.version);
 
+            HMainHandler main = BuildHome();
             Assert.True(Host.RunUntil(() => StartedUp(main)));
+            Assert.Null(Shown(ModalWindowHandler.Instance.cancelOkWindow));
             foreach (string name in new[] { "banners.json", "1.png", "2.png", "3.png", "4.png" })
             {
                 Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "Banners", name)), File.ReadAllBytes(Utils.banners_path + name));
@@ -37,25 +46,6 @@ namespace Tests.Home
                 Assert.Equal(4, image.texture.width);
                 Assert.Equal(new Vector2(400, 100), image.GetComponent<RectTransform>().rect.size);
             }
-        }
-
-        [Fact]
-        public void ServerBanners_AreTakenOnlyWhenTheirVersionIsHigher()
-        {
-            using StandInServer server = new StandInServer();
-            // Images i.png of i x 1 pixels; 4.png is missing, so its download fails.
-            for (int i = 1; i < 4; i++)
-            {
-                server.Write("banners/" + i + ".png", new Texture2D(i, 1).EncodeToPNG());
-            }
-            Banners served = new Banners { version = 0, items = new[] { new Banner { id = 7, title_en = "Served" } } };
-            server.Write("banners/banners.json", JsonUtility.ToJson(served));
-
-            // Same version as the bundled banners: kept.
-            HMainHandler main = BuildHome();
-            Assert.True(Host.RunUntil(() => StartedUp(main)));
-            Assert.Equal(4, Data.Banners.items.Length);
-            Assert.Equal(4, main.viewer.banners[0].GetComponentInChildren<RawImage>().texture.width);
 
             // A higher version at the next start: stored, and its images replace the ones that download.
             served.version = 1;

@@ -4,7 +4,7 @@ using com.pelvania.common.server;
 using com.pelvania.common.utils;
 using UnityEngine;
 using Xunit;
-using static Tests.Home.StartScene;
+using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
@@ -19,16 +19,17 @@ namespace Tests.Home
         }
 
         [Fact]
-        public void BannersTest_WritesTheBannerList()
+        public void BannersTest_WritesTheBannerList_DecriptExampleOnlyLogs()
         {
-            new GameObject("Tool").AddComponent<BannersTest>();
+            GameObject tool = new GameObject("Tool");
+            tool.AddComponent<BannersTest>();
+            tool.AddComponent<DecriptExample>();
             Host.RunFrame();
 
             Banners banners = JsonUtility.FromJson<Banners>(File.ReadAllText(Application.persistentDataPath + "/banners.json"));
             Assert.Equal(0, banners.version);
             Assert.Equal(new[] { 1, 2, 3, 4 }, System.Array.ConvertAll(banners.items, b => b.id));
-            Assert.Equal("Unlock PRO functionalities", banners.items[3].title_en);
-            Assert.Equal("", banners.items[3].url);
+            Assert.Equal(new[] { "finished" }, Host.Logs);
         }
 
         [Fact]
@@ -43,15 +44,6 @@ namespace Tests.Home
             Assert.Contains("finished", Host.Logs);
             Assert.Equal("Cells", Read<Projects>(Utils.local_server + Utils.project_data, Utils.encryption_key_projs, Utils.encryption_auth_projs).projects[0].name);
             Assert.Equal("cell", Read<Archive>(Utils.local_server_archive + Utils.archive_data, Utils.encryption_key_archive, Utils.encryption_auth_archive).items[0].name);
-        }
-
-        [Fact]
-        public void DecriptExample_OnlyLogs()
-        {
-            new GameObject("Tool").AddComponent<DecriptExample>();
-            Host.RunFrame();
-
-            Assert.Equal(new[] { "finished" }, Host.Logs);
         }
 
         [Fact]

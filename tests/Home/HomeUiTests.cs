@@ -1,11 +1,10 @@
-using com.pelvania.common.localization;
 using com.pelvania.common.utils;
 using com.pelvania.home;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.Home.StartScene;
+using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
@@ -85,11 +84,6 @@ namespace Tests.Home
             Host.RunFrame();
         }
 
-        private string L(string _key)
-        {
-            return LanguageHandler.Instance.GetString(_key);
-        }
-
         [Fact]
         public void MessageWindow_ClosesWhenFinished_AndAppendsExtraToTheLastMessage()
         {
@@ -97,12 +91,12 @@ namespace Tests.Home
             modal.UpdateMessageWindow("", "", " 50%");
             modal.UpdateMessageWindow("", "", " 60%");
             Assert.Equal("Loading 60%", Message(modal.messageWindow));
-            Assert.True(Shown(modal.mainPanel));
+            Assert.Equal(1, modal.mainPanel.GetComponent<CanvasGroup>().alpha);
 
             modal.Finished = true;
             Host.RunFrames(2);
-            Assert.False(Shown(modal.messageWindow));
-            Assert.False(Shown(modal.mainPanel));
+            Assert.Null(Shown(modal.messageWindow));
+            Assert.Equal(0, modal.mainPanel.GetComponent<CanvasGroup>().alpha);
         }
 
         [Fact]
@@ -114,38 +108,29 @@ namespace Tests.Home
             Assert.True(Time.time >= Utils.max_loading_time);
             Assert.Equal(L("error"), Message(modal.messageWindow, "title"));
 
-            Assert.True(Host.RunUntil(() => !Shown(modal.messageWindow)));
+            Assert.True(Host.RunUntil(() => Shown(modal.messageWindow) == null));
             Assert.True(modal.Finished);
         }
 
         [Fact]
-        public void CancelOkWindow_HasCaptionsAndIcon_AndRunsTheChosenAnswer()
+        public void CancelOkWindow_HasCaptionsAndIcon_AndRunsTheChosenAnswer_OpeningAWindowDropsTheOneShowing()
         {
             modal.ShowCancelOkWindow("T", "M", () => answer += "cancel", () => answer += "ok", "keep", "", 1);
-            Assert.Equal(("KEEP", L("modal_ok")), (modal.cancelButtonText2.text, modal.okButtonText.text));
+            // Localized defaults come from the bundled strings file; an unknown key stays as it is.
+            Assert.Equal(("KEEP", "OK", "no_such_key"), (modal.cancelButtonText2.text, modal.okButtonText.text, L("no_such_key")));
             Assert.Same(modal.cancelIconImages[1], modal.cancelIcon.sprite);
             modal.Cancel();
             Host.RunFrame();
 
+            // Opening a window drops the one showing (ok: StartUpTests).
             modal.ShowCancelOkWindow("T", "M", () => answer += "cancel", () => answer += "ok");
             Assert.Equal(L("modal_cancel"), modal.cancelButtonText.text);
-            modal.Accept();
-            Host.RunFrame();
-
-            Assert.Equal("cancelok", answer);
-            Assert.False(Shown(modal.cancelOkWindow));
-        }
-
-        [Fact]
-        public void OpeningAWindow_DropsTheOneShowing()
-        {
-            modal.ShowCancelOkWindow("T", "M", () => answer += "cancel", () => answer += "ok");
-            modal.ShowAcceptWindow("T", "Accept me", () => answer += "accepted");
-            Assert.False(Shown(modal.cancelOkWindow));
+            modal.ShowAcceptWindow("T", "M", () => answer += " accepted");
+            Assert.Null(Shown(modal.cancelOkWindow));
             modal.Accept();
             Host.RunFrames(2);
 
-            Assert.Equal("accepted", answer);
+            Assert.Equal("cancel accepted", answer);
         }
 
         [Fact]

@@ -17,20 +17,18 @@ namespace Tests.Home
 
         public LicenceTests()
         {
-            // No stored code.
-            StartScene.Clean();
+            Clean();
         }
 
         // The login panel's Start runs on the first frame.
         private void StartLogin()
         {
             modal = Modal();
-            login = LoginPanel(StartScene.Go("LoginPanel", null, typeof(CanvasGroup)));
+            login = LoginPanel(Go("LoginPanel", null, typeof(CanvasGroup)));
             Host.RunFrame();
         }
 
-        // The window's message once it shows, or null when none shows while the frames run (frames wait
-        // for a pending request, so one that was sent has ended by then).
+        // The window's message once it shows, or null (frames wait for a pending request).
         private string NextWindow(GameObject _window)
         {
             Host.RunUntil(() => Shown(_window) != null, 2000);
@@ -38,32 +36,26 @@ namespace Tests.Home
         }
 
         [Fact]
-        public void RefusedCode_ShowsIncorrect_AndTheGateStaysShut()
+        public void Validate_EmptySendsNothing_NoServerIsAnInternetError_RefusedIsIncorrect()
         {
-            using StandInServer server = new StandInServer();
             StartLogin();
             // No code file: the panel stays up.
             Assert.Equal(1, login.GetComponent<CanvasGroup>().alpha);
-
-            login.SetRegistrationCode(Field("ABCD-1234"));
-            login.Validate();
-            Assert.True(Host.RunUntil(() => login.errorTextValidate.text != ""));
-            Assert.Equal(L("error_code_incorrect"), login.errorTextValidate.text);
-            Assert.False(Utils.logged);
-            Assert.False(File.Exists(codeFile));
-            Assert.Equal(1, login.GetComponent<CanvasGroup>().alpha);
-        }
-
-        [Fact]
-        public void Validate_EmptyCodeSendsNothing_NoServerIsAnInternetError()
-        {
-            StartLogin();
             login.Validate();
             Assert.Null(NextWindow(modal.acceptWindow));
 
             login.SetRegistrationCode(Field("ABCD-1234"));
             login.Validate();
             Assert.Equal(L("error_internet"), NextWindow(modal.acceptWindow));
+            modal.Accept();
+
+            using StandInServer server = new StandInServer();
+            login.Validate();
+            Assert.True(Host.RunUntil(() => login.errorTextValidate.text != ""));
+            Assert.Equal(L("error_code_incorrect"), login.errorTextValidate.text);
+            Assert.False(Utils.logged);
+            Assert.False(File.Exists(codeFile));
+            Assert.Equal(1, login.GetComponent<CanvasGroup>().alpha);
         }
 
         [Fact]
@@ -77,7 +69,7 @@ namespace Tests.Home
             Assert.False(Utils.logged);
             Assert.Equal(1, login.GetComponent<CanvasGroup>().alpha);
             // Rewritten with today's check; the next check is pulled back to two days before expiry.
-            string[] stored = StoredCode();
+            string[] stored = Encryption.SimpleDecrypt(File.ReadAllText(codeFile), Utils.encryption_key_code, Utils.encryption_auth_code, 0).Split(';');
             Assert.Equal(expiration.ToString("yyyy-MM-dd"), stored[1]);
             Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), stored[2]);
             Assert.Equal(expiration.AddDays(-2).ToString("yyyy-MM-dd"), stored[3]);
@@ -102,7 +94,7 @@ namespace Tests.Home
             StartLogin();
             login.SetInvitationCode(Field("INVITE-1"));
             login.CheckInvitationCode();
-            Assert.Equal(L("checking_code"), Shown(modal.messageWindow));
+            Assert.Equal(L("checking_code"), NextWindow(modal.messageWindow));
 
             Assert.True(Host.RunUntil(() => login.errorTextRegister.text != ""));
             Assert.Equal(L("error_code_incorrect"), login.errorTextRegister.text);
@@ -111,31 +103,24 @@ namespace Tests.Home
         }
 
         [Fact]
-        public void Register_WithAFieldEmpty_SendsNothing()
+        public void RegisterWithAFieldEmpty_AndRecoverWithoutEmail_SendNothing_RecoverRefusedIsNotRegistered()
         {
             StartLogin();
             login.SetInvitationCode(Field("INVITE-1"));
             login.SetUserName(Field("Ana"));
             login.SetEmail(Field("ana@school.example"));
             login.Register();
-            Assert.Equal(L("registering_user"), Shown(modal.messageWindow));
-
+            Assert.Equal(L("registering_user"), NextWindow(modal.messageWindow));
             // The school is empty: the message closes, and no request meets the missing server.
             Assert.True(Host.RunUntil(() => Shown(modal.messageWindow) == null));
             Assert.Null(NextWindow(modal.acceptWindow));
-        }
 
-        [Fact]
-        public void RecoverCode_EmptySendsNothing_RefusedIsNotRegistered()
-        {
-            StartLogin();
             login.RecoverCode(Field(""));
             Assert.Null(NextWindow(modal.acceptWindow));
 
             using StandInServer server = new StandInServer();
             login.RecoverCode(Field("ana@school.example"));
-            Assert.True(Host.RunUntil(() => Shown(modal.acceptWindow) != null));
-            Assert.Equal(L("error_email_not_registered"), Shown(modal.acceptWindow));
+            Assert.Equal(L("error_email_not_registered"), NextWindow(modal.acceptWindow));
         }
 
         [Fact]
@@ -171,14 +156,15 @@ namespace Tests.Home
         }
 
         [Fact]
-        public void ReleaseCode_WithoutCodeFile_OrRefused_ShowsTheReleaseError()
+        public void ReleaseCode_WithoutCodeFile_OrRefused_ShowsTheReleaseError_AndTheBannerFollowsThePanel()
         {
             HMainHandler main = BuildHome();
             modal = ModalWindowHandler.Instance;
             Assert.True(Host.RunUntil(() => StartedUp(main)));
+            Assert.False(main.viewer.releaseCodeBanner.activeSelf);
 
             main.ReleaseCode();
-            Assert.Equal(L("release_code_warning"), Shown(modal.cancelOkWindow));
+            Assert.Equal(L("release_code_warning"), NextWindow(modal.cancelOkWindow));
             modal.Accept();
             Assert.Equal(L("release_code_error"), NextWindow(modal.acceptWindow));
             modal.Accept();
@@ -192,14 +178,6 @@ namespace Tests.Home
             Assert.Equal(L("release_code_error"), NextWindow(modal.acceptWindow));
             Assert.Contains("no result", Host.Errors);
             Assert.True(File.Exists(codeFile));
-        }
-
-        [Fact]
-        public void ReleaseCodeBanner_ShowsOnceTheLoginPanelIsHidden()
-        {
-            HMainHandler main = BuildHome();
-            Host.RunFrames(3);
-            Assert.False(main.viewer.releaseCodeBanner.activeSelf);
 
             // Only a validated code hides the panel; the host hides it here to check the view's rule alone.
             main.viewer.loginPanel.GetComponent<CanvasGroup>().alpha = 0;

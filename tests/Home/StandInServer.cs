@@ -4,10 +4,7 @@ using System.IO;
 
 namespace Tests.Home
 {
-    /// <summary>
-    /// Runs the built stand-in web server (stubs/Server) on the port that APP_SERVER_URL names, serving a fresh
-    /// content folder; Dispose stops it, so the app then finds no server.
-    /// </summary>
+    // Runs the built stand-in web server (stubs/Server) on APP_SERVER_URL's port over a fresh content folder.
     public sealed class StandInServer : IDisposable
     {
         public string Content { get; } = Path.Combine(Path.GetTempPath(), "app-server-" + Guid.NewGuid().ToString("N"));

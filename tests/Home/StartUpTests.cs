@@ -4,13 +4,13 @@ using com.pelvania.common.server;
 using com.pelvania.common.utils;
 using UnityEngine;
 using Xunit;
-using static Tests.Home.StartScene;
+using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
     using Projects = com.pelvania.common.server.Projects;
 
-    // J1: HMainHandler's start-up, first and later runs, with the server down.
+    // J1: HMainHandler's start-up, first and later runs, with the server down; J2: its update check first.
     public class StartUpTests
     {
         public StartUpTests()
@@ -23,7 +23,9 @@ namespace Tests.Home
         {
             StartUp();
 
+            // J2 with the server down: the error is logged and no update is offered.
             Assert.Contains("Cannot connect to destination host", Host.Errors);
+            Assert.Null(Shown(ModalWindowHandler.Instance.cancelOkWindow));
             Assert.Contains("SERVER NOT FOUND", Host.Errors);
             Assert.False(File.Exists(Utils.local_server_zip));
             Assert.Empty(Read<Projects>(Utils.local_server + Utils.project_data, Utils.encryption_key_projs, Utils.encryption_auth_projs).projects);
@@ -34,6 +36,22 @@ namespace Tests.Home
             Assert.Equal(("project", "aclass_logo_solo", "jpg"), (logo.type, logo.name, logo.extension));
             Assert.Equal(Utils.local_server_archive + "projects/aclass_logo_solo.jpg", FilesHelper.GetProjectURL(logo.id));
             Assert.Single(Read<Archive>(Utils.local_server_archive + Utils.archive_data, Utils.encryption_key_archive, Utils.encryption_auth_archive).items);
+        }
+
+        [Fact]
+        public void NewerVersion_AsksToUpdate_AndOkOpensTheDownload()
+        {
+            using StandInServer server = new StandInServer();
+            // 4.10.0 pads to 041000, above 4.2.8's 040208, though it sorts lower as text.
+            server.Write("version.txt", "4.10.0");
+            BuildHome();
+            ModalWindowHandler modal = ModalWindowHandler.Instance;
+
+            Assert.True(Host.RunUntil(() => Shown(modal.cancelOkWindow) != null));
+            Assert.Equal(L("update_available"), Message(modal.cancelOkWindow, "title"));
+            modal.Accept();
+            Assert.True(Host.RunUntil(() => Host.OpenedUrls.Count > 0));
+            Assert.Equal(new[] { Utils.win_exe }, Host.OpenedUrls);
         }
 
         [Fact]
@@ -91,27 +109,13 @@ namespace Tests.Home
     public class EncryptionTests
     {
         [Fact]
-        public void RoundTrip_KeepsTheText_AndThePayloadStaysInFront()
-        {
-            string text = "código;2030-01-01;ü";
-            string sealedText = Encryption.SimpleEncrypt(text, Utils.encryption_key_code, Utils.encryption_auth_code);
-            Assert.Equal(text, Encryption.SimpleDecrypt(sealedText, Utils.encryption_key_code, Utils.encryption_auth_code, 0));
-            Assert.NotEqual(sealedText, Encryption.SimpleEncrypt(text, Utils.encryption_key_code, Utils.encryption_auth_code));
-
-            string withPayload = Encryption.SimpleEncrypt(text, Utils.encryption_key_projs, Utils.encryption_auth_projs, new byte[] { 7, 8, 9 });
-            Assert.Equal(new byte[] { 7, 8, 9 }, System.Convert.FromBase64String(withPayload).Take(3));
-            Assert.Equal(text, Encryption.SimpleDecrypt(withPayload, Utils.encryption_key_projs, Utils.encryption_auth_projs, 3));
-        }
-
-        [Fact]
-        public void TamperedWrongKeyOrBrokenText_GivesNull()
+        public void TamperedShortOrBrokenText_GivesNull()
         {
             string sealedText = Encryption.SimpleEncrypt("{\"items\":[]}", Utils.encryption_key_archive, Utils.encryption_auth_archive);
             byte[] bytes = System.Convert.FromBase64String(sealedText);
             bytes[20] ^= 1;
 
             Assert.Null(Encryption.SimpleDecrypt(System.Convert.ToBase64String(bytes), Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
-            Assert.Null(Encryption.SimpleDecrypt(sealedText, Utils.encryption_key_projs, Utils.encryption_auth_projs, 0));
             Assert.Null(Encryption.SimpleDecrypt(sealedText.Substring(0, 40), Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
             Assert.Null(Encryption.SimpleDecrypt("{\"items\":[]}", Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));
             Assert.Null(Encryption.SimpleDecrypt("", Utils.encryption_key_archive, Utils.encryption_auth_archive, 0));

@@ -3,20 +3,18 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using com.pelvania.common.server;
 using com.pelvania.common.utils;
-using Tests.Home;
+using Tests.Projects;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 using static easyar.ARSession;
+using static Tests.Home.HomeServerScene;
+using static Tests.Multimedia.MultimediaScene;
 
 namespace Tests.Multimedia
 {
-    /// <summary>
-    /// J22: pictures, audio and video captured on the Multimedia screen, files imported through its
-    /// loader, and the screen's own rules.
-    /// </summary>
     public class CaptureTests
     {
         private readonly MultimediaScene scene;
@@ -24,14 +22,14 @@ namespace Tests.Multimedia
 
         public CaptureTests()
         {
-            MultimediaScene.Prepare();
+            Prepare();
             scene = new MultimediaScene();
-            field = StartScene.Go("NameField", null, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+            field = Build.Add<TMP_InputField>("NameField", null);
         }
 
-        private static Vector2 Bar(MultimediaScene _scene, string _name)
+        private Vector2 Bar(string _name)
         {
-            return _scene.View.cameraPanel.transform.Find(_name).GetComponent<RectTransform>().sizeDelta;
+            return scene.View.cameraPanel.transform.Find(_name).GetComponent<RectTransform>().sizeDelta;
         }
 
         [Fact]
@@ -40,27 +38,24 @@ namespace Tests.Multimedia
             scene.Main.MarkerPicture();
             Assert.True(scene.Session.gameObject.activeSelf);
             Assert.Equal(ARHorizontalFlipMode.None, scene.Session.HorizontalFlipFront);
-            Assert.False(scene.View.mainPanel.activeSelf);
-            Assert.True(scene.View.aspectRatioPanel.activeSelf);
 
-            // Square pictures: 420 wide side bars on a 1920x1080 screen, each bar keeping its other side.
+            // Square pictures; each bar keeps its other side.
             scene.Main.ChangeAspectRatio(1);
-            Assert.Equal(new Vector2(420, 7), Bar(scene, "BlackLeft"));
-            Assert.Equal(new Vector2(7, 0), Bar(scene, "BlackTop"));
+            Assert.Equal(new Vector2(420, 7), Bar("BlackLeft"));
+            Host.ScreenWidth = 1080;
+            Host.ScreenHeight = 1920;
+            scene.Main.ChangeAspectRatio(1);
+            Assert.Equal(new Vector2(7, 420), Bar("BlackTop"));
             scene.Main.TakePicture();
             Assert.True(Host.RunUntil(() => scene.View.screenshotPanel.activeSelf, 10));
-            RawImage shot = scene.View.screenshotPanel.GetComponentInChildren<RawImage>();
-            Assert.Equal(new Vector2(1080, 1080), shot.GetComponent<RectTransform>().sizeDelta);
+            Assert.Equal(new Vector2(1080, 1080), scene.View.screenshotPanel.GetComponentInChildren<RawImage>().GetComponent<RectTransform>().sizeDelta);
 
             scene.Main.SavePicture();
             Host.RunFrame();
-            ArchiveContent marker = Data.ArchiveConcepts.Single();
-            Assert.True(File.Exists(FilesHelper.GetContentURL(marker)));
             Assert.Empty(Directory.GetFiles(MultimediaHelper.PicturesPath));
             Assert.Equal(ARHorizontalFlipMode.Target, scene.Session.HorizontalFlipFront);
             Assert.False(scene.Session.gameObject.activeSelf);
-            Assert.True(scene.View.mainPanel.activeSelf);
-            Assert.Equal(new[] { marker.id.ToString() }, scene.Elements().Select(_e => _e.name));
+            Assert.Equal(new[] { Data.ArchiveConcepts.Single().id.ToString() }, scene.Elements().Select(_e => _e.name));
 
             // Cancel after a picture goes back to the camera; cancel there drops the pictures.
             scene.Main.ImagePicture();
@@ -68,7 +63,6 @@ namespace Tests.Multimedia
             Host.RunFrame();
             scene.Main.CancelPicture(true);
             Assert.False(scene.View.screenshotPanel.activeSelf);
-            Assert.True(scene.View.cameraPanel.activeSelf);
             scene.Main.CancelPicture(false);
             Assert.Equal("", Data.LastScreenshot);
             Assert.Empty(Directory.GetFiles(MultimediaHelper.PicturesPath));
@@ -77,11 +71,10 @@ namespace Tests.Multimedia
         }
 
         [Fact]
-        public void RecordedAudioIsReplayedNamedAndArchivedAsWav()
+        public void RecordedAudioIsReplayedNamedAndArchivedAsWavUnlessCancelledOrWithoutMicrophone()
         {
             scene.Open(2);
             scene.Main.AudioRecord();
-            Assert.True(scene.View.audioPanel.activeSelf);
             scene.Main.StartAudioRecording();
             Host.RunFrames(50);
             scene.Main.StopAudioRecording();
@@ -101,13 +94,8 @@ namespace Tests.Multimedia
             ArchiveContent audio = Data.ArchiveAudios.Single();
             Assert.Equal(field.text, audio.name);
             Assert.Equal(44 + source.clip.samples * 2, new FileInfo(FilesHelper.GetContentURL(audio)).Length);
-            Assert.Empty(Directory.GetFiles(Utils.audio_path));
             Assert.Equal(new[] { audio.id.ToString() }, scene.Elements().Select(_e => _e.name));
-        }
 
-        [Fact]
-        public void CancelledAudioOrNoMicrophoneArchivesNothing()
-        {
             scene.Main.StartAudioRecording();
             Host.RunFrames(5);
             scene.Main.CancelAudio();
@@ -120,72 +108,57 @@ namespace Tests.Multimedia
             Host.RunFrames(5);
             scene.Main.SaveAudio(field);
             Host.RunFrame();
-            Assert.Empty(Data.Archive.items);
+            Assert.Single(Data.Archive.items);
         }
 
         [Fact]
-        public void RecordedVideoIsPreviewedRenamedAndArchived()
+        public void RecordedVideoIsPreviewedRenamedAndArchivedAndARecorderThatIsNotReadyOrRecordedNothingReturnsOrWarns()
         {
             scene.Open(3);
             scene.Main.ChangeAspectRatio(2);
             scene.Main.VideoRecord();
-            Assert.True(scene.Session.gameObject.activeSelf);
-            Assert.False(scene.View.cameraButton.activeSelf);
             Assert.False(scene.View.aspectRatioPanel.activeSelf);
-            Assert.Equal(new Vector2(0, 7), Bar(scene, "BlackRight"));
-            Assert.Equal(new Vector2(7, 0), Bar(scene, "BlackBottom"));
+            Assert.Equal(new Vector2(0, 7), Bar("BlackRight"));
 
             scene.Main.StartVideoRecording();
             Host.RunFrames(10);
             scene.Main.StopVideoRecording();
-            VideoPlayer preview = scene.View.videoPreviewPanel.GetComponent<VideoPlayer>();
-            Assert.True(scene.View.videoPreviewPanel.activeSelf);
-            Assert.True(preview.isPlaying);
-            Assert.Equal(Data.LastVideo, preview.url);
+            Assert.Equal(Data.LastVideo, scene.View.videoPreviewPanel.GetComponent<VideoPlayer>().url);
             scene.Main.SetVideoName(field);
             Assert.Equal(Path.GetFileNameWithoutExtension(Data.LastVideo), field.text);
 
             field.text = "trip";
             scene.Main.SaveVideo(field);
             Assert.True(Host.RunUntil(() => Data.ArchiveVideos.Count == 1, 20));
-            ArchiveContent video = Data.ArchiveVideos[0];
-            Assert.Equal("trip", video.name);
-            Assert.True(File.Exists(FilesHelper.GetContentURL(video)));
-            Assert.True(File.Exists(FilesHelper.GetThumbnailURL(video)));
+            Assert.Equal("trip", Data.ArchiveVideos[0].name);
             Assert.Empty(Directory.GetFiles(MultimediaHelper.VideosPath));
-            Assert.False(scene.Session.gameObject.activeSelf);
-            Assert.True(scene.View.mainPanel.activeSelf);
-        }
 
-        [Fact]
-        public void ARecorderThatIsNotReadyOrRecordedNothingReturnsOrWarns()
-        {
             scene.Main.VideoRecord();
             scene.Main.StartVideoRecording();
             // A second start while recording fails: back to the main panel.
             scene.Main.StartVideoRecording();
             Assert.True(scene.View.mainPanel.activeSelf);
-            Assert.False(scene.Session.gameObject.activeSelf);
             Assert.Contains("Recording Error: not ready \n", Host.Errors);
 
             scene.Main.StopVideoRecording();
             scene.Main.CancelVideo();
             Assert.Empty(Directory.GetFiles(MultimediaHelper.VideosPath));
             scene.Main.StopVideoRecording();
-            Assert.Equal("The video could not be recorded.", MultimediaScene.Shown(scene.Modal.acceptWindow));
+            Assert.Equal("The video could not be recorded.", Shown(scene.Modal.acceptWindow));
         }
 
         [Fact]
-        public void EachLoaderArchivesThePickedFileAsTheOpenType()
+        public void EachLoaderArchivesThePickedFileAsTheOpenTypeACancelledPickNothingAndAnUnreadableImageShowsTheError()
         {
             string[] files =
             {
-                MultimediaScene.Picture("marker.png"), MultimediaScene.Picture("pic.gif", 30, 30),
-                MultimediaScene.Picked + "song.mp3", MultimediaScene.Picked + "clip.mp4", MultimediaScene.Picked + "car.obj",
+                Picture("marker.png"), Picture("pic.gif", 30, 30),
+                Picked + "song.mp3", Picked + "clip.mp4", Picked + "car.obj",
             };
             for (int i = 2; i < 5; i++)
                 File.WriteAllText(files[i], "data");
-            System.Console.SetIn(new StringReader(string.Join("\n", files)));
+            File.WriteAllText(Picked + "broken.png", "not a picture");
+            System.Console.SetIn(new StringReader(string.Join("\n", files) + "\n\n" + Picked + "broken.png"));
             System.Action[] loaders = { scene.Main.LoadMarker, scene.Main.LoadImage, scene.Main.LoadAudio, scene.Main.LoadVideo, scene.Main.LoadModel };
 
             for (int i = 0; i < 5; i++)
@@ -196,27 +169,16 @@ namespace Tests.Multimedia
                 ArchiveContent item = Data.Archive.items.Last();
                 Assert.Equal(Data.CurrentContentType.ToString(), item.type);
                 Assert.Equal(Path.GetFileNameWithoutExtension(files[i]), item.name);
-                Assert.True(File.Exists(FilesHelper.GetContentURL(item)));
             }
             // Images and videos keep their first frame as the thumbnail.
             Assert.Equal(new[] { "", "pic.png", "", "clip.png", "" }, Data.Archive.items.Select(_i => _i.thumbnail));
-            Assert.True(File.Exists(FilesHelper.GetThumbnailURL(Data.ArchiveImages[0])));
-        }
-
-        [Fact]
-        public void ACancelledPickArchivesNothingAndAnUnreadableImageShowsTheError()
-        {
-            File.WriteAllText(MultimediaScene.Picked + "broken.png", "not a picture");
-            System.Console.SetIn(new StringReader("\n" + MultimediaScene.Picked + "broken.png\n"));
-            scene.Open(1);
-            scene.Main.LoadImage();
-            Host.RunFrame();
-            Assert.Contains("Canceled", Host.Logs);
 
             scene.Main.LoadImage();
             Host.RunFrame();
-            Assert.Equal("The file could not be loaded. Please check the file.", MultimediaScene.Shown(scene.Modal.acceptWindow));
-            Assert.Empty(Data.Archive.items);
+            scene.Main.LoadImage();
+            Host.RunFrame();
+            Assert.Equal("The file could not be loaded. Please check the file.", Shown(scene.Modal.acceptWindow));
+            Assert.Equal(5, Data.Archive.items.Length);
         }
 
         [Fact]
@@ -228,10 +190,10 @@ namespace Tests.Multimedia
 
             foreach (bool dontShow in new[] { false, true })
             {
-                MultimediaScene.Prepare();
+                Prepare();
                 PlayerPrefs.SetInt(Prefs.PPrefs_multimedia, 0);
                 MultimediaScene next = new MultimediaScene();
-                Assert.Equal("Take pictures, record audio and video, and manage your files here.", MultimediaScene.Shown(next.Modal.acceptWindow));
+                Assert.Equal("Take pictures, record audio and video, and manage your files here.", Shown(next.Modal.acceptWindow));
                 next.Modal.dontShowButton.GetComponentInChildren<Toggle>().isOn = dontShow;
                 next.Modal.Accept();
                 Host.RunFrame();

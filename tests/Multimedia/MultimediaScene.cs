@@ -16,22 +16,17 @@ using UnityEngine.Video;
 
 namespace Tests.Multimedia
 {
-    /// <summary>
-    /// Scene "5 - Multimedia" as the host builds it: the view's panels, the AR camera, the type
-    /// buttons, the archive grid with its 11 fixed buttons, and the main handler with its loader.
-    /// </summary>
+    // Scene "5 - Multimedia" as the host builds it; the archive grid starts with 11 fixed buttons.
     public class MultimediaScene
     {
-        public readonly ModalWindowHandler Modal = StartScene.Modal();
+        public readonly ModalWindowHandler Modal = HomeServerScene.Modal();
         public readonly MViewHandler View;
         public readonly MMainHandler Main;
         public readonly SelectionHandler Selection;
         public readonly ARSession Session;
         public readonly List<Button> Types = new List<Button>();
         public readonly Transform Grid;
-        public readonly Sprite ShowIcon = new Sprite(), HideIcon = new Sprite();
 
-        // Picked files are made here, outside the archive.
         public static readonly string Picked = Utils.local_path + "picked/";
 
         public MultimediaScene()
@@ -44,16 +39,14 @@ namespace Tests.Multimedia
             View.cameraPanel = Build.Go("CameraPanel", view, false);
             foreach (string bar in new[] { "BlackTop", "BlackBottom", "BlackRight", "BlackLeft" })
                 Build.Go(bar, View.cameraPanel).GetComponent<RectTransform>().sizeDelta = new Vector2(7, 7);
+            foreach (string name in new[] { "cameraButton", "videoButton", "stopButton", "aspectRatioPanel" })
+                typeof(MViewHandler).GetField(name).SetValue(View, Build.Go(name, View.cameraPanel));
             View.screenshotPanel = Build.Go("Screenshot", view, false);
             Build.Add<RawImage>("Picture", View.screenshotPanel);
             View.videoPreviewPanel = Build.Go("VideoPreview", view, false);
             View.videoPreviewPanel.AddComponent<VideoPlayer>();
             View.audioPanel = Build.Go("AudioPanel", view, false);
             View.audioPanel.AddComponent<AudioSource>();
-            View.cameraButton = Build.Go("CameraButton", View.cameraPanel);
-            View.videoButton = Build.Go("VideoButton", View.cameraPanel);
-            View.stopButton = Build.Go("StopButton", View.cameraPanel);
-            View.aspectRatioPanel = Build.Go("AspectRatio", View.cameraPanel);
 
             GameObject easyAR = Build.Go("EasyAR", null, false);
             Session = easyAR.AddComponent<ARSession>();
@@ -89,8 +82,8 @@ namespace Tests.Multimedia
             Selection.buttonsP = Build.Go("Actions", view);
             Selection.starterKitButton = Build.Add<Button>("StarterKit", view);
             Build.Add<Image>("Icon", Selection.starterKitButton.gameObject);
-            Selection.showDemos = ShowIcon;
-            Selection.hideDemos = HideIcon;
+            Selection.showDemos = new Sprite();
+            Selection.hideDemos = new Sprite();
 
             GameObject main = Build.Go("Main", null, false);
             Main = main.AddComponent<MMainHandler>();
@@ -102,7 +95,6 @@ namespace Tests.Multimedia
             Host.RunFrames(3);
         }
 
-        // The grid's elements after the fixed buttons, in order.
         public List<GameObject> Elements()
         {
             return Grid.Cast<Transform>().Skip(11).Select(_t => _t.gameObject).ToList();
@@ -133,25 +125,17 @@ namespace Tests.Multimedia
             Directory.CreateDirectory(Picked);
         }
 
-        // A picture file in the picked folder.
         public static string Picture(string _name, int _width = 40, int _height = 20)
         {
             Build.Picture(Picked + _name, _width, _height);
             return Picked + _name;
         }
 
-        // A file stored in the archive as the earlier screens store it.
         public static ArchiveContent Stored(Data.ContentType _type, string _path, string _thumbnail = "")
         {
             Data.CurrentContentType = _type;
             FilesHelper.SaveFileToServer(_path, _thumbnail);
             return Data.Archive.items.Last();
-        }
-
-        // The message of a window while it shows, else null.
-        public static string Shown(GameObject _window)
-        {
-            return StartScene.Shown(_window) ? StartScene.Message(_window) : null;
         }
     }
 }

@@ -8,12 +8,9 @@ using UnityEngine.UI;
 
 namespace Tests.Projects
 {
-    /// <summary>
-    /// The host's part shared by the Projects and Viewer tests: scene objects and stored data.
-    /// </summary>
+    // Scene objects and stored data as the host makes them.
     public static class Build
     {
-        // A UI object under _parent (a root when null).
         public static GameObject Go(string _name, GameObject _parent = null, bool _active = true)
         {
             GameObject go = new GameObject(_name, typeof(RectTransform));
@@ -28,7 +25,6 @@ namespace Tests.Projects
             return Go(_name, _parent).AddComponent<T>();
         }
 
-        // The persistent modal window of every scene, with the windows these screens open.
         public static ModalWindowHandler Modal()
         {
             GameObject root = Go("ModalWindow", null, false);
@@ -58,7 +54,6 @@ namespace Tests.Projects
             File.WriteAllBytes(_path, new Texture2D(_width, _height).EncodeToJPG());
         }
 
-        // The projects file as the app stored it.
         public static Project[] Saved()
         {
             string json = Encryption.SimpleDecrypt(File.ReadAllText(Utils.local_server + Utils.project_data), Utils.encryption_key_projs, Utils.encryption_auth_projs, 0);

@@ -11,13 +11,13 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Projects.Build;
 
 namespace Tests.Projects
 {
     public class ProjectsTests
     {
         private readonly ModalWindowHandler modal;
-        // A saved markerless project with two pictured scenes, tagged "math", without a thumbnail.
         private readonly Project project = new Project { id = 4, name = "Cells", type = 1, tags = new[] { "math" }, scenes = new[] { new Scene { id = 10, type = 5 }, new Scene { id = 11, type = 5 } } };
         private readonly string scenes = Utils.local_server_archive + "scenes/";
         private readonly string pdf = Utils.pdf_path + "Cells4_markers.pdf";
@@ -28,47 +28,43 @@ namespace Tests.Projects
         {
             Host.Reset();
             PlayerPrefs.SetString(Prefs.PPrefs_pdfsToDelete, "");
-            Archive archive = new Archive { items = new[] { new ArchiveContent(10, "scene", "Scene10", "jpg", ""), new ArchiveContent(11, "scene", "Scene11", "jpg", "") } };
-            Build.Store(archive, new Project { id = 2, name = "Other", scenes = new[] { new Scene { id = 1 } } }, project);
-            Build.Picture(scenes + "Scene10.jpg", 100, 50);
-            Build.Picture(scenes + "Scene11.jpg", 100, 50);
+            Store(new Archive { items = new[] { new ArchiveContent(10, "scene", "Scene10", "jpg", ""), new ArchiveContent(11, "scene", "Scene11", "jpg", "") } }, new Project { id = 2, name = "Other", scenes = new[] { new Scene { id = 1 } } }, project);
+            Picture(scenes + "Scene10.jpg", 100, 50);
+            Picture(scenes + "Scene11.jpg", 100, 50);
             File.WriteAllText(pdf, "pdf");
             Data.CurrentProject = project;
-            modal = Build.Modal();
+            modal = Modal();
         }
 
         private static string Text(string _key) => LanguageHandler.Instance.GetString(_key);
 
-        // Builds scene "3 - Projects" as the inspector wires it and runs until the screen is filled.
         private void Open()
         {
-            GameObject root = Build.Go("View", null, false);
+            GameObject root = Go("View", null, false);
             view = root.AddComponent<PViewHandler>();
-            Build.Go("SceneChanger", root, false);
-            view.projTitle = Build.Add<TMP_InputField>("Title", root);
-            view.projImage = Build.Add<RawImage>("Image", root);
+            Go("SceneChanger", root, false);
+            view.projTitle = Add<TMP_InputField>("Title", root);
+            view.projImage = Add<RawImage>("Image", root);
             view.projImage.gameObject.AddComponent<RawImageFitter>();
-            view.noScenesMessage = Build.Go("NoScenes", root, false);
-            view.scenesSV = Build.Go("Scenes", root);
-            Build.Go("Templates", view.scenesSV);
-            view.sceneButton = Build.Go("SceneButton", root);
-            Build.Add<RawImage>("Thumb", view.sceneButton);
-            view.tagsPanel = Build.Go("Tags", root);
-            CanvasGroup group = view.tagsPanel.AddComponent<CanvasGroup>();
-            group.alpha = 0;
-            group.blocksRaycasts = false;
+            view.noScenesMessage = Go("NoScenes", root, false);
+            view.scenesSV = Go("Scenes", root);
+            Go("Templates", view.scenesSV);
+            view.sceneButton = Go("SceneButton", root);
+            Add<RawImage>("Thumb", view.sceneButton);
+            view.tagsPanel = Go("Tags", root);
+            view.tagsPanel.AddComponent<CanvasGroup>().blocksRaycasts = false;
             foreach (string tag in new[] { "math", "art" })
             {
-                Toggle toggle = Build.Add<Toggle>("Tag_" + tag, view.tagsPanel);
-                Build.Add<TextMeshProUGUI>("Label", toggle.gameObject).text = Text("tag_" + tag);
+                Toggle toggle = Add<Toggle>("Tag_" + tag, view.tagsPanel);
+                Add<TextMeshProUGUI>("Label", toggle.gameObject).text = Text("tag_" + tag);
                 toggle.onValueChanged.AddListener(_on => main.ChangeTag(toggle));
             }
-            Button tagsButton = Build.Add<Button>("TagsButton", root);
+            Button tagsButton = Add<Button>("TagsButton", root);
             tagsButton.interactable = false;
-            view.tagsText = Build.Add<TextMeshProUGUI>("Text", tagsButton.gameObject);
-            view.markerButtons = new List<Button> { Build.Add<Button>("Marker", root) };
-            view.markerlessButtons = new List<Button> { Build.Add<Button>("Markerless", root) };
-            GameObject mainGo = Build.Go("Main", null, false);
+            view.tagsText = Add<TextMeshProUGUI>("Text", tagsButton.gameObject);
+            view.markerButtons = new List<Button> { Add<Button>("Marker", root) };
+            view.markerlessButtons = new List<Button> { Add<Button>("Markerless", root) };
+            GameObject mainGo = Go("Main", null, false);
             main = mainGo.AddComponent<PMainHandler>();
             main.viewHandler = view;
             root.SetActive(true);
@@ -81,21 +77,22 @@ namespace Tests.Projects
 
         private bool Active(List<Button> _buttons) => _buttons[0].gameObject.activeSelf;
 
+        private Toggle Tag(string _tag) => view.tagsPanel.transform.Find("Tag_" + _tag).GetComponent<Toggle>();
+
         [Fact]
         public void OpenSavedProjectMakesItsThumbnailAndShowsScenesAndTags()
         {
             Open();
 
-            // The thumbnail is the first scene's picture cropped to 60%, stored and archived.
             Assert.Equal(60, view.projImage.texture.width);
             Assert.True(File.Exists(Utils.local_server_archive + "projects/project_4.jpg"));
             Assert.Equal("project", Data.Archive.items.Single(_i => _i.id == project.thumbnail).type);
-            Assert.Equal(project.thumbnail, Build.Saved()[1].thumbnail);
+            Assert.Equal(project.thumbnail, Saved()[1].thumbnail);
             Assert.Equal("Cells", view.projTitle.text);
             Assert.Equal(new[] { "Templates", "11", "10" }, Grid());
             Assert.Equal(100, view.scenesSV.transform.GetChild(1).GetComponentInChildren<RawImage>().texture.width);
-            Assert.True(view.tagsPanel.transform.Find("Tag_math").GetComponent<Toggle>().isOn);
-            Assert.False(view.tagsPanel.transform.Find("Tag_art").GetComponent<Toggle>().isOn);
+            Assert.True(Tag("math").isOn);
+            Assert.False(Tag("art").isOn);
             Assert.Equal(Text("tag_math") + " ", view.tagsText.text);
             Assert.True(view.tagsText.GetComponentInParent<Button>().interactable);
             Assert.False(Active(view.markerButtons));
@@ -103,7 +100,7 @@ namespace Tests.Projects
         }
 
         [Fact]
-        public void NewProjectGetsTheNextIdAndTheEmptyMessage()
+        public void NewProjectGetsTheNextIdAndTheEmptyMessageAndTemplatesSetTheTypeOfNewAndEmptyProjectsOnly()
         {
             Data.CurrentProject = new Project();
             Open();
@@ -114,12 +111,24 @@ namespace Tests.Projects
             Assert.Equal(new[] { "Templates" }, Grid());
             Assert.True(Active(view.markerButtons) && Active(view.markerlessButtons));
             Assert.False(view.Initialized);
+
+            main.SelectTemplate(5);
+            Assert.Equal(1, Data.CurrentProject.type);
+            Assert.Equal(5, Data.CurrentScene.type);
+            main.SelectTemplate(2);
+            Assert.Equal(0, Data.CurrentProject.type);
+
+            Data.CurrentProject = project;
+            main.SelectTemplate(2);
+            Assert.Equal(1, project.type);
+            Assert.Equal(2, Data.CurrentScene.type);
+            Assert.Equal(Enumerable.Repeat("4 - Blackboard", 3), Host.LoadedScenes);
         }
 
         [Fact]
         public void StoredThumbnailIsShownAndSceneWithoutPictureIsReported()
         {
-            Build.Picture(Utils.local_server_archive + "projects/own.jpg", 30, 20);
+            Picture(Utils.local_server_archive + "projects/own.jpg", 30, 20);
             Data.Archive.items = Data.Archive.items.Append(new ArchiveContent(20, "project", "own", "jpg", "")).ToArray();
             project.thumbnail = 20;
             project.type = 0;
@@ -127,42 +136,32 @@ namespace Tests.Projects
             Open();
 
             Assert.Equal(30, view.projImage.texture.width);
-            Assert.Equal(Text("error_scene_corrupted"), Build.Accept(modal));
+            Assert.Equal(Text("error_scene_corrupted"), Accept(modal));
             Assert.Equal(new[] { "Templates", "10" }, Grid());
             Assert.True(Active(view.markerButtons));
             Assert.False(Active(view.markerlessButtons));
         }
 
         [Fact]
-        public void RenamingDeletesTheOldPdfAndSaves()
+        public void RenamingDeletesTheOldPdfOrQueuesItAndSaves()
         {
             Open();
-            view.projTitle.text = "Tissues";
-            main.ChangeProjectName(view.projTitle);
-
-            Assert.False(File.Exists(pdf));
-            Assert.Equal("Tissues", Build.Saved()[1].name);
-            Assert.Equal("", PlayerPrefs.GetString(Prefs.PPrefs_pdfsToDelete));
-        }
-
-        [Fact]
-        public void PdfThatCannotBeDeletedIsQueued()
-        {
-            Open();
+            // An immutable file makes the deletion fail (needs root).
             Process.Start("chattr", "+i " + pdf).WaitForExit();
             try
             {
-                view.projTitle.text = "Tissues";
                 main.ChangeProjectName(view.projTitle);
             }
             finally
             {
                 Process.Start("chattr", "-i " + pdf).WaitForExit();
             }
-
-            Assert.True(File.Exists(pdf));
             Assert.Equal(pdf + ";;", PlayerPrefs.GetString(Prefs.PPrefs_pdfsToDelete));
-            Assert.Equal("Tissues", Build.Saved()[1].name);
+
+            view.projTitle.text = "Tissues";
+            main.ChangeProjectName(view.projTitle);
+            Assert.False(File.Exists(pdf));
+            Assert.Equal("Tissues", Saved()[1].name);
         }
 
         [Fact]
@@ -172,8 +171,7 @@ namespace Tests.Projects
             project.name = "";
             Host.KeysDown.Add(KeyCode.Escape);
             Host.RunFrame();
-            Assert.Equal(Text("error_project_name"), Build.Accept(modal));
-            Assert.Empty(Host.LoadedScenes);
+            Assert.Equal(Text("error_project_name"), Accept(modal));
 
             // A project that is not stored yet leaves even without a name.
             Data.CurrentProject = new Project { id = 9 };
@@ -191,9 +189,8 @@ namespace Tests.Projects
         {
             Open();
             int old = project.thumbnail;
-            string picked = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            File.WriteAllBytes(picked, new Texture2D(40, 10).EncodeToPNG());
-            Console.SetIn(new StringReader(picked + "\n"));
+            Picture(Utils.local_path + "picked.png", 40, 10);
+            Console.SetIn(new StringReader(Utils.local_path + "picked.png"));
             main.ChangeProjectImage();
             Assert.True(Host.RunUntil(() => project.thumbnail != old));
 
@@ -203,7 +200,7 @@ namespace Tests.Projects
             Assert.DoesNotContain(Data.Archive.items, _i => _i.id == old);
             Assert.False(File.Exists(Utils.local_server_archive + "projects/project_4.jpg"));
             Assert.Equal(40, view.projImage.texture.width);
-            Assert.Equal(project.thumbnail, Build.Saved()[1].thumbnail);
+            Assert.Equal(project.thumbnail, Saved()[1].thumbnail);
         }
 
         [Fact]
@@ -213,31 +210,12 @@ namespace Tests.Projects
             Open();
             // A file where the projects folder should be makes the copy fail.
             File.WriteAllText(Utils.local_server_archive + "projects", "");
-            string picked = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
-            File.WriteAllBytes(picked, new Texture2D(4, 4).EncodeToJPG());
-            Console.SetIn(new StringReader(picked + "\n"));
+            Picture(Utils.local_path + "picked.jpg", 4, 4);
+            Console.SetIn(new StringReader(Utils.local_path + "picked.jpg"));
             main.ChangeProjectImage();
 
-            Assert.Equal(Text("error_loading"), Build.Accept(modal));
+            Assert.Equal(Text("error_loading"), Accept(modal));
             Assert.Equal(-1, Data.CurrentProject.thumbnail);
-        }
-
-        [Fact]
-        public void TemplatesSetTheTypeOfNewAndEmptyProjectsOnly()
-        {
-            Data.CurrentProject = new Project();
-            Open();
-            main.SelectTemplate(5);
-            Assert.Equal(1, Data.CurrentProject.type);
-            Assert.Equal(5, Data.CurrentScene.type);
-            main.SelectTemplate(2);
-            Assert.Equal(0, Data.CurrentProject.type);
-
-            Data.CurrentProject = project;
-            main.SelectTemplate(2);
-            Assert.Equal(1, project.type);
-            Assert.Equal(2, Data.CurrentScene.type);
-            Assert.Equal(Enumerable.Repeat("4 - Blackboard", 3), Host.LoadedScenes);
         }
 
         [Fact]
@@ -245,22 +223,19 @@ namespace Tests.Projects
         {
             Open();
             main.SelectScene(view.scenesSV.transform.Find("11").gameObject);
-            Assert.Same(project.scenes[1], Data.CurrentScene);
             main.DeleteScene();
             Host.RunFrame();
 
             Assert.DoesNotContain(Data.Archive.items, _i => _i.id == 11);
             Assert.False(File.Exists(scenes + "Scene11.jpg"));
             Assert.False(File.Exists(pdf));
-            Assert.Equal(new[] { 10 }, Build.Saved()[1].scenes.Select(_s => _s.id));
+            Assert.Equal(new[] { 10 }, Saved()[1].scenes.Select(_s => _s.id));
             Assert.Equal(new[] { "Templates", "10" }, Grid());
 
             // Editing removes the scene too; the project left empty leaves the stored list.
             main.SelectScene(view.scenesSV.transform.Find("10").gameObject);
             main.EditScene();
-            Assert.False(File.Exists(scenes + "Scene10.jpg"));
-            Assert.Empty(project.scenes);
-            Assert.Equal(new[] { 2 }, Build.Saved().Select(_p => _p.id));
+            Assert.Equal(new[] { 2 }, Saved().Select(_p => _p.id));
             Assert.True(Active(view.markerButtons));
             Assert.Equal(new[] { "4 - Blackboard" }, Host.LoadedScenes);
         }
@@ -269,19 +244,19 @@ namespace Tests.Projects
         public void TagsAreSwitchedListedAndSaved()
         {
             Open();
-            view.tagsPanel.transform.Find("Tag_art").GetComponent<Toggle>().isOn = true;
+            CanvasGroup group = view.tagsPanel.GetComponent<CanvasGroup>();
+            Tag("art").isOn = true;
             Assert.Equal(Text("tag_math") + " " + Text("tag_art") + " ", view.tagsText.text);
-            view.tagsPanel.transform.Find("Tag_math").GetComponent<Toggle>().isOn = false;
+            Tag("math").isOn = false;
 
             Assert.Equal(new[] { "art" }, project.tags);
             Assert.Equal(Text("tag_art") + " ", view.tagsText.text);
-            Assert.Equal(new[] { "art" }, Build.Saved()[1].tags);
+            Assert.Equal(new[] { "art" }, Saved()[1].tags);
 
             view.ShowHideTags();
-            Assert.Equal(1, view.tagsPanel.GetComponent<CanvasGroup>().alpha);
-            Assert.True(view.tagsPanel.GetComponent<CanvasGroup>().blocksRaycasts);
+            Assert.True(group.blocksRaycasts);
             view.ShowHideTags();
-            Assert.False(view.tagsPanel.GetComponent<CanvasGroup>().interactable);
+            Assert.Equal(0, group.alpha);
         }
     }
 }

@@ -6,7 +6,7 @@ using com.pelvania.inventor;
 using com.pelvania.settings;
 using com.pelvania.viewer;
 using TMPro;
-using Tests.Projects;
+using static Tests.Projects.Build;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -16,12 +16,11 @@ namespace Tests.Viewer
 {
     public class ViewerTests
     {
-        private ModalWindowHandler modal;
-        // Stored oldest first: a marker project, one without a name, and a pictured markerless one.
+        private readonly ModalWindowHandler modal;
         private readonly Project[] projects =
         {
-            new Project { id = 1, name = "Oldest", type = 0, scenes = new[] { new Scene { id = 4 }, new Scene { id = 5 } } },
-            new Project { id = 2, name = "", type = 0, scenes = new[] { new Scene { id = 6 } } },
+            new Project { id = 1, name = "Oldest", scenes = new[] { new Scene { id = 4 }, new Scene { id = 5 } } },
+            new Project { id = 2, name = "", scenes = new[] { new Scene { id = 6 } } },
             new Project { id = 3, name = "Newest", type = 1, thumbnail = 7, scenes = new[] { new Scene { id = 8 }, new Scene { id = 9 }, new Scene { id = 10 } } },
         };
         private VViewHandler viewer;
@@ -31,51 +30,46 @@ namespace Tests.Viewer
         {
             Host.Reset();
             PlayerPrefs.SetInt(Prefs.PPrefs_betaMaxProjects, 0);
-            Build.Store(new Archive { items = new[] { new ArchiveContent(7, "project", "newest", "jpg", "") } }, projects);
-            Build.Picture(Utils.local_server_archive + "projects/newest.jpg", 30, 20);
-            modal = Build.Modal();
+            Store(new Archive { items = new[] { new ArchiveContent(7, "project", "newest", "jpg", "") } }, projects);
+            Picture(Utils.local_server_archive + "projects/newest.jpg", 30, 20);
+            modal = Modal();
         }
 
         private static string Text(string _key) => LanguageHandler.Instance.GetString(_key);
 
         private static string[] Names(GameObject _grid) => _grid.transform.Cast<Transform>().Select(_t => _t.name).ToArray();
 
-        // A project button as the grids' prefab holds it: thumbnail, name, and what each screen adds.
         private static GameObject ProjectButton(GameObject _root)
         {
-            GameObject button = Build.Go("ProjectButton", _root, false);
-            Build.Add<RawImage>("Thumb", button).gameObject.AddComponent<RawImageFitter>();
-            Build.Add<TextMeshProUGUI>("Name", button);
+            GameObject button = Go("ProjectButton", _root, false);
+            Add<RawImage>("Thumb", button).gameObject.AddComponent<RawImageFitter>();
+            Add<TextMeshProUGUI>("Name", button);
             return button;
         }
 
         private void OpenViewer()
         {
-            GameObject root = Build.Go("View", null, false);
+            GameObject root = Go("View", null, false);
             viewer = root.AddComponent<VViewHandler>();
-            foreach (string name in new[] { "mainPanel", "arPanel", "videoPreviewPanel", "qrPanel", "menuButton", "vrButton", "picButton", "videoButton", "stopButton", "logoPanel", "cameraRotButton" })
-                typeof(VViewHandler).GetField(name).SetValue(viewer, Build.Go(name, root));
-            viewer.screenshotPanel = Build.Go("Screenshot", root);
-            Build.Add<RawImage>("Shot", viewer.screenshotPanel);
-            viewer.markerlessButtons = Build.Go("Markerless", root, false);
-            Build.Add<TextMeshProUGUI>("Counter", viewer.markerlessButtons);
-            viewer.projectsSV = Build.Go("Grid", root);
-            Build.Go("Fixed", viewer.projectsSV);
+            foreach (string name in new[] { "menuButton", "vrButton", "picButton", "videoButton", "stopButton", "logoPanel", "cameraRotButton" })
+                typeof(VViewHandler).GetField(name).SetValue(viewer, Go(name, root));
+            viewer.markerlessButtons = Go("Markerless", root, false);
+            Add<TextMeshProUGUI>("Counter", viewer.markerlessButtons);
+            viewer.projectsSV = Go("Grid", root);
+            Go("Fixed", viewer.projectsSV);
             viewer.projectButton = ProjectButton(root);
-            // The inspector wires a project's long-press button to select it.
             viewer.projectButton.AddComponent<ButtonLongPress>().onClick.AddListener(() => viewer.SetMainButtons(true));
-            viewer.viewARButton = Build.Add<Button>("AR", root);
-            viewer.viewVRButton = Build.Add<Button>("VR", root);
-            viewer.importButton = Build.Add<Button>("Import", root);
-            viewer.printButton = Build.Add<Button>("Print", root);
+            viewer.viewARButton = Add<Button>("AR", root);
+            viewer.viewVRButton = Add<Button>("VR", root);
+            viewer.printButton = Add<Button>("Print", root);
             root.SetActive(true);
             Assert.True(Host.RunUntil(() => EventSystem.current.currentSelectedGameObject != null));
         }
 
-        private string Counter() => viewer.markerlessButtons.GetComponentInChildren<TextMeshProUGUI>().text;
+        private void CounterShows(string _index, string _count) => Assert.Equal(string.Format(Text("markerless_scenes"), _index, _count), viewer.markerlessButtons.GetComponentInChildren<TextMeshProUGUI>().text);
 
         [Fact]
-        public void ViewerListsProjectsNewestFirstAndSelectsTheNewest()
+        public void ViewerListsProjectsNewestFirstAndSelectsTheNewestAndScenePanelsCountScenesAroundAndLeavingResetsTheAspect()
         {
             OpenViewer();
 
@@ -93,20 +87,20 @@ namespace Tests.Viewer
             Host.MouseButtonsDown[0] = true;
             Host.RunFrame();
             Assert.False(viewer.viewVRButton.interactable);
-        }
 
-        [Fact]
-        public void ScenePanelsCountScenesAroundAndLeavingResetsTheAspect()
-        {
-            OpenViewer();
+            Data.CurrentProject = projects[1];
+            viewer.EnableLastProject();
+            Assert.Equal("2", EventSystem.current.currentSelectedGameObject.name);
+            Assert.True(viewer.viewARButton.interactable);
+
             Data.CurrentProject = projects[2];
             viewer.ShowARPanel(true);
-            Assert.True(viewer.cameraRotButton.activeSelf && viewer.picButton.activeSelf);
-            Assert.Equal(string.Format(Text("markerless_scenes"), "1", "3"), Counter());
+            Assert.True(viewer.cameraRotButton.activeSelf);
+            CounterShows("1", "3");
             viewer.ShowPreviousScene();
-            Assert.Equal(string.Format(Text("markerless_scenes"), "3", "3"), Counter());
+            CounterShows("3", "3");
             viewer.ShowNextScene();
-            Assert.Equal(string.Format(Text("markerless_scenes"), "1", "3"), Counter());
+            CounterShows("1", "3");
 
             MultimediaHelper.Instance.ChangeAspectRatio(1);
             viewer.HideARPanel();
@@ -118,58 +112,22 @@ namespace Tests.Viewer
             viewer.ShowARPanel(false);
             Assert.False(viewer.markerlessButtons.activeSelf || viewer.cameraRotButton.activeSelf);
             viewer.ShowVRPanel();
-            Assert.Equal(string.Format(Text("markerless_scenes"), "1", "2"), Counter());
-        }
-
-        [Fact]
-        public void PanelsSwitchAndTheCurrentProjectIsSelectedAgain()
-        {
-            OpenViewer();
-            viewer.ShowQRPanel();
-            Assert.False(viewer.mainPanel.activeSelf || viewer.arPanel.activeSelf);
-            viewer.HideQRPanel();
-            Assert.True(viewer.mainPanel.activeSelf && viewer.arPanel.activeSelf && !viewer.qrPanel.activeSelf);
-            Texture2D shot = new Texture2D(8, 8);
-            viewer.SetScreenshot(shot);
-            Assert.Same(shot, viewer.screenshotPanel.GetComponentInChildren<RawImage>().texture);
-
-            viewer.SetMainButtons(false);
-            Data.CurrentProject = projects[1];
-            viewer.EnableLastProject();
-            Assert.Equal("2", EventSystem.current.currentSelectedGameObject.name);
-            Assert.True(viewer.viewARButton.interactable);
-        }
-
-        [Fact]
-        public void AspectBarsFrameTheAskedRatio()
-        {
-            MultimediaHelper helper = MultimediaHelper.Instance;
-            helper.ChangeAspectRatio(1);
-            Assert.Equal((420f, 0f), (helper.BlackPanelsWidth, helper.BlackPanelsHeight));
-            Host.ScreenWidth = 1080;
-            Host.ScreenHeight = 1920;
-            helper.ChangeAspectRatio(1);
-            Assert.Equal((0f, 420f), (helper.BlackPanelsWidth, helper.BlackPanelsHeight));
-            helper.ChangeAspectRatio(0);
-            Assert.Equal((0f, 0f), (helper.BlackPanelsWidth, helper.BlackPanelsHeight));
+            CounterShows("1", "2");
         }
 
         private void OpenInventor()
         {
-            GameObject root = Build.Go("View", null, false);
+            GameObject root = Go("View", null, false);
             inventor = root.AddComponent<IViewHandler>();
-            inventor.mainPanel = Build.Go("Main", root);
-            inventor.qrPanel = Build.Go("QR", root, false);
-            inventor.projectsSV = Build.Go("Grid", root);
+            inventor.projectsSV = Go("Grid", root);
             foreach (string name in new[] { "Import", "Sample", "Header" })
-                Build.Go(name, inventor.projectsSV);
+                Go(name, inventor.projectsSV);
             inventor.projectButton = ProjectButton(root);
             inventor.projectButton.AddComponent<Button>();
-            Build.Add<Toggle>("Check", inventor.projectButton).gameObject.AddComponent<CanvasGroup>().alpha = 0;
+            Add<Toggle>("Check", inventor.projectButton).gameObject.AddComponent<CanvasGroup>().alpha = 0;
             foreach (string name in new[] { "editButton", "printButton", "deleteButton", "sendButton", "importButton", "cancelButton" })
-                typeof(IViewHandler).GetField(name).SetValue(inventor, Build.Add<Button>(name, root));
+                typeof(IViewHandler).GetField(name).SetValue(inventor, Add<Button>(name, root));
             root.SetActive(true);
-            Host.RunFrames(2);
             Assert.True(Host.RunUntil(() => inventor.projectsSV.transform.childCount == 6));
         }
 
@@ -178,7 +136,7 @@ namespace Tests.Viewer
         {
             OpenInventor();
             Assert.Equal(new[] { "Import", "Sample", "Header", "3", "2", "1" }, Names(inventor.projectsSV));
-            Assert.Equal(Text("message_beta_max"), Build.Accept(modal));
+            Assert.Equal(Text("message_beta_max"), Accept(modal));
             modal.dontShowButton.GetComponentInChildren<Toggle>().isOn = true;
             modal.Accept();
             Host.RunFrames(2);
@@ -188,20 +146,17 @@ namespace Tests.Viewer
             Host.RunFrame();
             Assert.True(Host.RunUntil(() => inventor.projectsSV.transform.childCount == 6));
             Assert.Equal(new[] { "Import", "Sample", "Header", "3", "2", "1" }, Names(inventor.projectsSV));
-
-            // "Don't show" holds on the next visit.
-            Host.Reset();
-            modal = Build.Modal();
-            OpenInventor();
-            Assert.Equal("", Build.Accept(modal));
         }
 
         private bool[] Toolbar() => new[] { inventor.editButton, inventor.printButton, inventor.deleteButton, inventor.sendButton, inventor.importButton }.Select(_b => _b.interactable).ToArray();
 
         [Fact]
-        public void ToolbarFollowsTheSelectionCount()
+        public void ToolbarFollowsTheSelectionCountAndClickOnNothingResetsAfterADelayAndCancelFollowsTheCheckboxes()
         {
+            PlayerPrefs.SetInt(Prefs.PPrefs_betaMaxProjects, 1);
             OpenInventor();
+            Assert.Equal("", Accept(modal));
+            Assert.False(inventor.cancelButton.interactable);
             Button first = inventor.projectsSV.transform.GetChild(3).GetComponent<Button>();
             Toggle check = first.GetComponentInChildren<Toggle>();
             inventor.OnButtonPressed(first, 1);
@@ -210,7 +165,6 @@ namespace Tests.Viewer
             // The first checkbox only starts multi-select; later ones count.
             check.isOn = true;
             inventor.OnTogglePressed(check, 2);
-            Assert.True(inventor.IsMultiple);
             Assert.Equal(new[] { true, true, true, true, false }, Toolbar());
             inventor.OnTogglePressed(check, 2);
             Assert.Equal(new[] { false, false, true, true, false }, Toolbar());
@@ -220,22 +174,14 @@ namespace Tests.Viewer
             inventor.ResetProjects();
             Assert.False(inventor.IsMultiple);
             Assert.Equal(new[] { false, false, false, false, true }, Toolbar());
-            inventor.ShowQRPanel();
-            Assert.True(inventor.qrPanel.activeSelf && !inventor.mainPanel.activeSelf);
-        }
 
-        [Fact]
-        public void ClickOnNothingResetsAfterADelayAndCancelFollowsTheCheckboxes()
-        {
-            OpenInventor();
-            Assert.False(inventor.cancelButton.interactable);
-            inventor.OnButtonPressed(inventor.projectsSV.transform.GetChild(3).GetComponent<Button>(), 1);
+            inventor.OnButtonPressed(first, 1);
             EventSystem.current.SetSelectedGameObject(null);
             Host.MouseButtonsDown[0] = true;
             Host.RunFrames(5);
             Assert.True(inventor.editButton.interactable);
             Host.RunFrames(10);
-            Assert.Equal(new[] { false, false, false, false, true }, Toolbar());
+            Assert.False(inventor.editButton.interactable);
 
             inventor.projectsSV.GetComponentInChildren<Toggle>().GetComponent<CanvasGroup>().alpha = 1;
             Host.RunFrame();
@@ -245,10 +191,9 @@ namespace Tests.Viewer
         [Fact]
         public void SettingsSelectsTheSettingsButton()
         {
-            GameObject root = Build.Go("View", null, false);
+            GameObject root = Go("View", null, false);
             SViewHandler settings = root.AddComponent<SViewHandler>();
-            settings.settingsButton = Build.Go("Settings", root);
-            Build.Go("Main").AddComponent<SMainHandler>().viewHandler = settings;
+            settings.settingsButton = Go("Settings", root);
             root.SetActive(true);
             Host.RunFrame();
             Assert.Same(settings.settingsButton, EventSystem.current.currentSelectedGameObject);

@@ -792,6 +792,7 @@ namespace com.pelvania.blackboard
                         folder += Path.GetExtension(_path).Substring(1) + "/";
                     }
                     folder += "thumbnails/";
+                    Directory.CreateDirectory(folder);
 
                     filename = Path.GetFileNameWithoutExtension(_path) + ".png";
                     // Names are never overwritten. If "car.png" exists, "car1.png" is tried, then

@@ -33,8 +33,8 @@ namespace com.pelvania.common.utils
         public const string banners_json = "banners.json";
 
         // ---------------------------------------------------------------
-        // Web server: the base address comes from the APP_SERVER_URL setting; endpoints are
-        // relative names appended to it.
+        // Web server: the base address comes from the APP_SERVER_URL setting (e.g.
+        // http://127.0.0.1:8642/ for the stand-in server); endpoints are relative names appended to it.
         // ---------------------------------------------------------------
         public static readonly string server = ServerAddress();
         public const string version_file = "version.txt";
@@ -73,14 +73,11 @@ namespace com.pelvania.common.utils
         // Set by CodeValidator once a code has been validated in this session.
         public static bool logged = false;
 
+        // The setting names the server; without it there is no server to reach.
         private static string ServerAddress()
         {
-            string url = Environment.GetEnvironmentVariable("APP_SERVER_URL");
-            if (string.IsNullOrEmpty(url))
-            {
-                url = "http://127.0.0.1:8642/";
-            }
-            return url.EndsWith("/") ? url : url + "/";
+            string url = Environment.GetEnvironmentVariable("APP_SERVER_URL") ?? "";
+            return url == "" || url.EndsWith("/") ? url : url + "/";
         }
     }
 }
