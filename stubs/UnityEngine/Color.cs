@@ -33,11 +33,6 @@ namespace UnityEngine
 
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-
-        // Component-wise, as the colour tint of a button.
-        public static Color operator *(Color _a, Color _b) => new Color(_a.r * _b.r, _a.g * _b.g, _a.b * _b.b, _a.a * _b.a);
-        public static Color operator *(Color _a, float _d) => new Color(_a.r * _d, _a.g * _d, _a.b * _d, _a.a * _d);
 
         public static bool operator ==(Color _a, Color _b) => _a.r == _b.r && _a.g == _b.g && _a.b == _b.b && _a.a == _b.a;
         public static bool operator !=(Color _a, Color _b) => !(_a == _b);

@@ -31,11 +31,6 @@ namespace UnityEngine
             return m_GameObject.GetComponent<T>();
         }
 
-        public T[] GetComponents<T>()
-        {
-            return m_GameObject.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>(bool _includeInactive = false)
         {
             return m_GameObject.GetComponentInChildren<T>(_includeInactive);

@@ -15,10 +15,6 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         private string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         /// <summary>
         /// A root object; passing typeof(RectTransform) gives it a RectTransform.
         /// </summary>

@@ -34,11 +34,6 @@ namespace UnityEngine
             return _value < _min ? _min : (_value > _max ? _max : _value);
         }
 
-        public static int Clamp(int _value, int _min, int _max)
-        {
-            return _value < _min ? _min : (_value > _max ? _max : _value);
-        }
-
         public static float Clamp01(float _value)
         {
             return Clamp(_value, 0f, 1f);
@@ -48,26 +43,6 @@ namespace UnityEngine
         public static float Lerp(float _a, float _b, float _t)
         {
             return _a + (_b - _a) * Clamp01(_t);
-        }
-
-        public static float Sqrt(float _f)
-        {
-            return (float)Math.Sqrt(_f);
-        }
-
-        public static float Min(float _a, float _b)
-        {
-            return _a < _b ? _a : _b;
-        }
-
-        public static float Max(float _a, float _b)
-        {
-            return _a > _b ? _a : _b;
-        }
-
-        public static bool Approximately(float _a, float _b)
-        {
-            return Abs(_b - _a) < Max(1e-6f * Max(Abs(_a), Abs(_b)), Epsilon * 8f);
         }
     }
 }

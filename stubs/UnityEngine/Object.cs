@@ -94,11 +94,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(_original, null);
         }
 
-        public static T Instantiate<T>(T _original, Transform _parent) where T : Object
-        {
-            return (T)Cloner.Clone(_original, _parent);
-        }
-
         /// <summary>
         /// The first component of type T on an active object, in hierarchy order.
         /// </summary>

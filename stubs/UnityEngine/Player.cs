@@ -79,7 +79,6 @@ namespace UnityEngine
     // Unity's key codes (the ones the app reads).
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Escape = 27,
         KeypadEnter = 271

@@ -73,19 +73,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string _key)
-        {
-            return Prefs.Ints.ContainsKey(_key) || Prefs.Floats.ContainsKey(_key) || Prefs.Strings.ContainsKey(_key);
-        }
-
-        public static void DeleteKey(string _key)
-        {
-            if (Remove(_key))
-            {
-                Save();
-            }
-        }
-
         private static bool Remove(string _key)
         {
             return Prefs.Ints.Remove(_key) | Prefs.Floats.Remove(_key) | Prefs.Strings.Remove(_key);

@@ -94,11 +94,6 @@ namespace UnityEngine
             return FromBasis(r, u, f);
         }
 
-        public static Quaternion LookRotation(Vector3 _forward)
-        {
-            return LookRotation(_forward, Vector3.up);
-        }
-
         public static Quaternion Inverse(Quaternion _q)
         {
             float n = Dot(_q, _q);
@@ -143,10 +138,6 @@ namespace UnityEngine
             Vector3 t = 2f * Vector3.Cross(u, _v);
             return _v + _q.w * t + Vector3.Cross(u, t);
         }
-
-        // Nearly the same quaternion (dot product close to 1), as Unity; q and -q are not equal.
-        public static bool operator ==(Quaternion _a, Quaternion _b) => Dot(_a, _b) > 0.999999f;
-        public static bool operator !=(Quaternion _a, Quaternion _b) => !(_a == _b);
 
         public bool Equals(Quaternion _other) => x.Equals(_other.x) && y.Equals(_other.y) && z.Equals(_other.z) && w.Equals(_other.w);
         public override bool Equals(object _other) => _other is Quaternion q && Equals(q);

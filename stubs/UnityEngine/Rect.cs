@@ -23,24 +23,10 @@ namespace UnityEngine
             m_Height = _height;
         }
 
-        public Rect(Vector2 _position, Vector2 _size) : this(_position.x, _position.y, _size.x, _size.y)
-        {
-        }
-
         public float x { get => m_XMin; set => m_XMin = value; }
         public float y { get => m_YMin; set => m_YMin = value; }
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
-
-        public Vector2 position
-        {
-            get => new Vector2(m_XMin, m_YMin);
-            set
-            {
-                m_XMin = value.x;
-                m_YMin = value.y;
-            }
-        }
 
         public Vector2 size
         {
@@ -51,15 +37,6 @@ namespace UnityEngine
                 m_Height = value.y;
             }
         }
-
-        public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-        public float xMin => m_XMin;
-        public float yMin => m_YMin;
-        public float xMax => m_XMin + m_Width;
-        public float yMax => m_YMin + m_Height;
-
-        public static bool operator ==(Rect _a, Rect _b) => _a.Equals(_b);
-        public static bool operator !=(Rect _a, Rect _b) => !_a.Equals(_b);
 
         public bool Equals(Rect _other) => m_XMin == _other.m_XMin && m_YMin == _other.m_YMin && m_Width == _other.m_Width && m_Height == _other.m_Height;
         public override bool Equals(object _other) => _other is Rect r && Equals(r);

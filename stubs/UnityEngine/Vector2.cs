@@ -22,31 +22,9 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
 
-        public float magnitude => (float)Math.Sqrt(x * x + y * y);
-
-        public static Vector2 Scale(Vector2 _a, Vector2 _b)
-        {
-            return new Vector2(_a.x * _b.x, _a.y * _b.y);
-        }
-
         public static Vector2 operator +(Vector2 _a, Vector2 _b) => new Vector2(_a.x + _b.x, _a.y + _b.y);
         public static Vector2 operator -(Vector2 _a, Vector2 _b) => new Vector2(_a.x - _b.x, _a.y - _b.y);
-        public static Vector2 operator -(Vector2 _a) => new Vector2(-_a.x, -_a.y);
         public static Vector2 operator *(Vector2 _a, float _d) => new Vector2(_a.x * _d, _a.y * _d);
-        public static Vector2 operator *(float _d, Vector2 _a) => new Vector2(_a.x * _d, _a.y * _d);
-        public static Vector2 operator /(Vector2 _a, float _d) => new Vector2(_a.x / _d, _a.y / _d);
-
-        // Equal when closer than 1e-5, as Unity.
-        public static bool operator ==(Vector2 _a, Vector2 _b)
-        {
-            float dx = _a.x - _b.x, dy = _a.y - _b.y;
-            return dx * dx + dy * dy < 1e-10f;
-        }
-
-        public static bool operator !=(Vector2 _a, Vector2 _b) => !(_a == _b);
-
-        public static implicit operator Vector2(Vector3 _v) => new Vector2(_v.x, _v.y);
-        public static implicit operator Vector3(Vector2 _v) => new Vector3(_v.x, _v.y, 0f);
 
         public bool Equals(Vector2 _other) => x.Equals(_other.x) && y.Equals(_other.y);
         public override bool Equals(object _other) => _other is Vector2 v && Equals(v);

@@ -85,13 +85,6 @@ namespace UnityEngine
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
 
-        // t is clamped to [0, 1].
-        public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t)
-        {
-            _t = Mathf.Clamp01(_t);
-            return new Vector3(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t, _a.z + (_b.z - _a.z) * _t);
-        }
-
         public static Vector3 Scale(Vector3 _a, Vector3 _b)
         {
             return new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z);
@@ -103,10 +96,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 _a, float _d) => new Vector3(_a.x * _d, _a.y * _d, _a.z * _d);
         public static Vector3 operator *(float _d, Vector3 _a) => new Vector3(_a.x * _d, _a.y * _d, _a.z * _d);
         public static Vector3 operator /(Vector3 _a, float _d) => new Vector3(_a.x / _d, _a.y / _d, _a.z / _d);
-
-        // Equal when closer than 1e-5, as Unity.
-        public static bool operator ==(Vector3 _a, Vector3 _b) => (_a - _b).sqrMagnitude < kEpsilon * kEpsilon;
-        public static bool operator !=(Vector3 _a, Vector3 _b) => !(_a == _b);
 
         public bool Equals(Vector3 _other) => x.Equals(_other.x) && y.Equals(_other.y) && z.Equals(_other.z);
         public override bool Equals(object _other) => _other is Vector3 v && Equals(v);

@@ -53,11 +53,6 @@ namespace UnityEngine.Events
             AddCall(_call);
         }
 
-        public void RemoveListener(UnityAction _call)
-        {
-            RemoveCall(_call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate _call in PrepareInvoke())

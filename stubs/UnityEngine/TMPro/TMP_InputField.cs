@@ -1,39 +1,23 @@
 // Stand-in for the Unity engine (TMPro, the TextMeshPro package): plain, runs the app's code; not the real engine.
-using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
 {
     /// <summary>
-    /// A text field. The host types by setting text (onValueChanged) and ends the edit by moving
-    /// the selection away or calling DeactivateInputField (onEndEdit); no keyboard is read.
+    /// A text field. The host types by setting text and ends the edit by moving the selection
+    /// away or calling DeactivateInputField; no keyboard is read.
     /// </summary>
     public class TMP_InputField : Selectable, IPointerClickHandler
     {
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField]
         protected string m_Text = string.Empty;
-        [SerializeField]
-        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField]
-        private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         private bool m_AllowInput;
 
         /// <summary>
-        /// Setting a different text (null counts as empty) raises onValueChanged.
+        /// Null counts as empty.
         /// </summary>
         public string text
         {
@@ -44,25 +28,8 @@ namespace TMPro
                 {
                     value = string.Empty;
                 }
-                if (m_Text == value)
-                {
-                    return;
-                }
                 m_Text = value;
-                m_OnValueChanged.Invoke(m_Text);
             }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
         }
 
         /// <summary>
@@ -90,7 +57,7 @@ namespace TMPro
         }
 
         /// <summary>
-        /// Ends editing and raises onEndEdit with the text.
+        /// Ends editing.
         /// </summary>
         public void DeactivateInputField()
         {
@@ -99,7 +66,6 @@ namespace TMPro
                 return;
             }
             m_AllowInput = false;
-            m_OnEndEdit.Invoke(m_Text);
         }
 
         public override void OnSelect(BaseEventData eventData)

@@ -73,14 +73,12 @@ namespace UnityEngine.UI
     /// the target graphic's color (no fade, no renderer).
     /// </summary>
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler,
-        IPointerExitHandler, ISelectHandler, IDeselectHandler
+        ISelectHandler, IDeselectHandler
     {
         public enum Transition
         {
-            None,
             ColorTint,
-            SpriteSwap,
-            Animation
+            SpriteSwap
         }
 
         protected enum SelectionState
@@ -309,12 +307,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerEnter(PointerEventData eventData)
         {
             isPointerInside = true;
-            EvaluateAndTransitionToSelectionState();
-        }
-
-        public virtual void OnPointerExit(PointerEventData eventData)
-        {
-            isPointerInside = false;
             EvaluateAndTransitionToSelectionState();
         }
 

@@ -10,37 +10,15 @@ namespace UnityEngine.Video
         public bool isLooping;
 
         private bool m_IsPlaying;
-        private bool m_IsPaused;
 
         public bool isPlaying
         {
             get { return m_IsPlaying; }
         }
 
-        public bool isPaused
-        {
-            get { return m_IsPaused; }
-        }
-
         public void Play()
         {
             m_IsPlaying = true;
-            m_IsPaused = false;
-        }
-
-        public void Pause()
-        {
-            if (m_IsPlaying)
-            {
-                m_IsPlaying = false;
-                m_IsPaused = true;
-            }
-        }
-
-        public void Stop()
-        {
-            m_IsPlaying = false;
-            m_IsPaused = false;
         }
     }
 }

@@ -1,9 +1,11 @@
-// Stand-in for the app's AR/VR scene part (the device camera and the EasyAR session): plain; no
-// camera is rebuilt. Showing the camera switches the session object on, a reset switches it off.
 using UnityEngine;
 
 namespace com.pelvania.arvr
 {
+    /// <summary>
+    /// The AR/VR scene part: the device camera runs in easyARHandler, the object with the
+    /// ARSession; showing the camera switches it on, a reset switches it off.
+    /// </summary>
     public class ARVRSceneHandler : MonoBehaviour
     {
         public GameObject easyARHandler;

@@ -11,7 +11,7 @@ namespace com.pelvania.common.localization
     /// </summary>
     public class LanguageHandler : Singleton<LanguageHandler>
     {
-        public const string StringsFile = "strings.txt";
+        private const string StringsFile = "strings.txt";
 
         private Dictionary<string, string> strings;
 

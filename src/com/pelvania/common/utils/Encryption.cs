@@ -52,7 +52,7 @@ namespace com.pelvania.common.utils
         /// Checks the tag and decrypts; returns null when the text is not Base64, too short,
         /// tampered with or made with other keys.
         /// </summary>
-        public static string SimpleDecrypt(string _encryptedMessage, byte[] _cryptKey, byte[] _authKey, int _nonSecretPayloadLength = 0)
+        public static string SimpleDecrypt(string _encryptedMessage, byte[] _cryptKey, byte[] _authKey, int _nonSecretPayloadLength)
         {
             CheckKeys(_cryptKey, _authKey);
             if (string.IsNullOrEmpty(_encryptedMessage))

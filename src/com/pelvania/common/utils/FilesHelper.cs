@@ -48,11 +48,7 @@ namespace com.pelvania.common.utils
                 }
                 string fileName = CopyFree(_path, folder);
 
-                ArchiveContent item = new ArchiveContent(Data.NextArchiveContentID, Data.CurrentContentType.ToString(),
-                    Path.GetFileNameWithoutExtension(fileName), extension, thumbnail);
-                AddToArchive(item);
-
-                ci.id = item.id;
+                ci.id = AddToArchive(Path.GetFileNameWithoutExtension(fileName), extension, thumbnail);
                 ci.path = folder + fileName;
             }
             catch (Exception _error)
@@ -73,10 +69,7 @@ namespace com.pelvania.common.utils
                 if (!File.Exists(_path))
                     throw new FileNotFoundException("File not found: " + _path);
 
-                ArchiveContent item = new ArchiveContent(Data.NextArchiveContentID, Data.CurrentContentType.ToString(),
-                    Path.GetFileNameWithoutExtension(_path), Path.GetExtension(_path).TrimStart('.').ToLower(), "");
-                AddToArchive(item);
-                return item.id;
+                return AddToArchive(Path.GetFileNameWithoutExtension(_path), Path.GetExtension(_path).TrimStart('.').ToLower(), "");
             }
             catch (Exception _error)
             {
@@ -196,14 +189,20 @@ namespace com.pelvania.common.utils
             return fileName;
         }
 
-        private static void AddToArchive(ArchiveContent _item)
+        /// <summary>
+        /// Adds a Data.CurrentContentType item with the next id to the archive and saves it;
+        /// returns the id.
+        /// </summary>
+        private static int AddToArchive(string _name, string _extension, string _thumbnail)
         {
+            ArchiveContent item = new ArchiveContent(Data.NextArchiveContentID, Data.CurrentContentType.ToString(), _name, _extension, _thumbnail);
             if (Data.Archive == null)
                 Data.Archive = new Archive();
             List<ArchiveContent> items = new List<ArchiveContent>(Data.Archive.items ?? new ArchiveContent[0]);
-            items.Add(_item);
+            items.Add(item);
             Data.Archive.items = items.ToArray();
             Data.SaveArchive();
+            return item.id;
         }
 
         #endregion

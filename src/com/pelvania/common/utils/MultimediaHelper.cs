@@ -177,8 +177,8 @@ namespace com.pelvania.common.utils
 
         #region RECORDING
         // Longest microphone recording, in seconds, and its sample rate.
-        private const int maxAudioSeconds = 600;
-        private const int audioFrequency = 44100;
+        private const int MaxAudioSeconds = 600;
+        private const int AudioFrequency = 44100;
 
         // The screen recorder is a plain stand-in: no frames are captured, and a stopped recording
         // is written as an MP4 file holding only its header (the "ftyp" box).
@@ -192,7 +192,7 @@ namespace com.pelvania.common.utils
         /// </summary>
         public void StartRecordingAudio()
         {
-            recordedAudio = Microphone.Start(null, false, maxAudioSeconds, audioFrequency);
+            recordedAudio = Microphone.Start(null, false, MaxAudioSeconds, AudioFrequency);
         }
 
         /// <summary>
