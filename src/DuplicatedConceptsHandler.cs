@@ -122,13 +122,13 @@ public class DuplicatedConceptsHandler : MonoBehaviour
 
             if (repeatedMarkers[previous].GetComponentsInChildren<ElementDataHandler>() != null &&
                 elementInd < repeatedMarkers[previous].GetComponentsInChildren<ElementDataHandler>().Length)
-                repeatedMarkers[previous].GetComponentsInChildren<ElementDataHandler>()[elementInd].NextElement = _element;
+                _element.GetComponent<ElementDataHandler>().NextElement = repeatedMarkers[previous].
+                                                                            GetComponentsInChildren<ElementDataHandler>()[elementInd].gameObject;
 
             int next = thisMarker == repeatedMarkers.Count - 1 ? 0 : thisMarker + 1;
             if (repeatedMarkers[next].GetComponentsInChildren<ElementDataHandler>() != null &&
                 elementInd < repeatedMarkers[next].GetComponentsInChildren<ElementDataHandler>().Length)
-                _element.GetComponent<ElementDataHandler>().NextElement = repeatedMarkers[next].
-                                                                            GetComponentsInChildren<ElementDataHandler>()[elementInd].gameObject;
+                repeatedMarkers[next].GetComponentsInChildren<ElementDataHandler>()[elementInd].NextElement = _element;
         }
         catch (Exception ex)
         {

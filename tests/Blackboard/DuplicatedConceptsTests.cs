@@ -35,14 +35,13 @@ namespace Tests.Blackboard
             handler.AddDuplicatedMarker(b, c);
             Assert.Equal(new[] { "c0", "c1", "a0", "a1", "b0", "b1" }, new[] { Next(a, 0), Next(a, 1), Next(b, 0), Next(b, 1), Next(c, 0), Next(c, 1) });
 
-            handler.RemoveDuplicatedMarker(b);
-            Assert.Equal(new[] { "c0", "a0" }, new[] { Next(a, 0), Next(c, 0) });
+            // A new element is linked, once its peers exist, to the previous marker's as well.
+            foreach (GameObject marker in new[] { a, b, c })
+                handler.AddElementToMarker(marker, Element(marker, marker.name + "2"));
+            Assert.Equal(new[] { "c2", "a2", "b2" }, new[] { Next(a, 2), Next(b, 2), Next(c, 2) });
 
-            // A new element is linked once its peer exists.
-            handler.AddElementToMarker(a, Element(a, "a2"));
-            Assert.Null(Next(a, 2));
-            handler.AddElementToMarker(c, Element(c, "c2"));
-            Assert.Equal(new[] { "c2", "a2" }, new[] { Next(a, 2), Next(c, 2) });
+            handler.RemoveDuplicatedMarker(b);
+            Assert.Equal(new[] { "c0", "c2", "a0", "a2" }, new[] { Next(a, 0), Next(a, 2), Next(c, 0), Next(c, 2) });
 
             // The last pair undone frees the group.
             handler.RemoveDuplicatedMarker(c);

@@ -27,7 +27,7 @@ namespace Tests.Blackboard
             string images = Utils.local_server_archive + "images/";
             Build.Picture(images + "a.png", 40, 20);
             Build.Picture(images + "thumbnails/b.png", 10, 30);
-            Data.Archive = new Archive { items = new[] { new ArchiveContent(1, "image", "a", "png", ""), new ArchiveContent(2, "image", "b", "png", "b.png"), new ArchiveContent(3, "audio", "c", "mp3", "") } };
+            Data.Archive = new Archive { items = new[] { new ArchiveContent(1, "image", "a", "png", ""), new ArchiveContent(2, "image", "b", "png", "b.png"), new ArchiveContent(3, "audio", "c", "mp3", ""), new ArchiveContent(4, "audio", "d", "wav", "") } };
             Data.SaveArchive();
 
             GameObject canvas = Build.Go("Canvas", null, false);
@@ -123,6 +123,12 @@ namespace Tests.Blackboard
 
             selection.Previous();
             Assert.Equal("01111100", Shown());
+
+            // Audio items show the bundled blank picture and their names.
+            selections[2].onClick.Invoke();
+            Assert.True(Host.RunUntil(() => Thumbnails.Length == 2 && Thumbnails.All(_t => _t.GetComponentInChildren<TextMeshProUGUI>().text != "")));
+            Assert.Equal(new[] { "d", "c" }, Thumbnails.Select(_t => _t.GetComponentInChildren<TextMeshProUGUI>().text));
+            Assert.Empty(Host.Errors);
 
             // Pressing the selected button again hides the grid.
             selections[3].onClick.Invoke();

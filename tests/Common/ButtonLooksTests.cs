@@ -99,7 +99,7 @@ namespace Tests.Common
             Button[] buttons = { MakeButton<Button>(null, out _, out _), MakeButton<Button>(null, out _, out _) };
             switcher.button1 = buttons[0];
             switcher.button2 = buttons[1];
-            switcher.enabledColor = Highlighted;
+            switcher.enabledColor = Selected;
             switcher.enabledTextColor = Normal;
             switcher.disabledColor = Disabled;
             switcher.disabledTextColor = Pressed;
@@ -110,10 +110,13 @@ namespace Tests.Common
             switcher.onSecondPressed.AddListener(() => events += "second ");
 
             switcher.SwitchPressed(buttons[1]);
-            Assert.Equal((Highlighted, Pressed), (buttons[1].targetGraphic.color, buttons[0].GetComponentInChildren<TextMeshProUGUI>().color));
+            // The buttons' own state tints leave the switch's colours alone.
+            buttons[1].OnPointerEnter(Pointer());
+            buttons[0].OnPointerDown(Pointer());
+            Assert.Equal((Selected, Disabled, Pressed), (buttons[1].targetGraphic.color, buttons[0].targetGraphic.color, buttons[0].GetComponentInChildren<TextMeshProUGUI>().color));
             // Reset restores the first side's look without firing either event.
             switcher.Reset();
-            Assert.Equal((Highlighted, Disabled), (buttons[0].targetGraphic.color, buttons[1].targetGraphic.color));
+            Assert.Equal((Selected, Disabled), (buttons[0].targetGraphic.color, buttons[1].targetGraphic.color));
             switcher.SwitchPressed(buttons[0]);
 
             NewButton newButton = Make("New").AddComponent<NewButton>();

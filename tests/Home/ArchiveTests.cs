@@ -72,6 +72,7 @@ namespace Tests.Home
                         writer.Write(entry);
                 }
             }
+            Modal();
             int result = -1;
             ProjectsImporter importer = ProjectsImporter.Instance;
             importer.StartCoroutine(importer.ImportArchiveFiles(r => result = r));

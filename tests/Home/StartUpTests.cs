@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using com.pelvania.common.server;
@@ -52,6 +54,28 @@ namespace Tests.Home
             modal.Accept();
             Assert.True(Host.RunUntil(() => Host.OpenedUrls.Count > 0));
             Assert.Equal(new[] { Utils.win_exe }, Host.OpenedUrls);
+        }
+
+        [Fact]
+        public void StartWithoutServerSetting_TakesNoLocalFileForTheServers()
+        {
+            // The start (example) in a folder holding a newer version file, with no server setting.
+            string folder = Path.Combine(Path.GetTempPath(), "app-start-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, Utils.version_file), "99.0.0");
+            string tests = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../.."));
+            string dll = Path.Combine(tests, "../example", Path.GetRelativePath(tests, AppContext.BaseDirectory), "Example.dll");
+            ProcessStartInfo info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", dll) { RedirectStandardOutput = true, WorkingDirectory = folder };
+            info.Environment.Remove("APP_SERVER_URL");
+            info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(folder, "data");
+            using Process start = Process.Start(info);
+            string output = start.StandardOutput.ReadToEnd();
+            start.WaitForExit();
+            Directory.Delete(folder, true);
+
+            // The update check reaches no server: its error is logged and the start-up goes on.
+            Assert.Contains("Cannot resolve destination host", output);
+            Assert.Contains("Start-up done", output);
         }
 
         [Fact]

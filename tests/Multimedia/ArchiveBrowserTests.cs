@@ -62,6 +62,16 @@ namespace Tests.Multimedia
             field.text = "";
             scene.Selection.ChangeElementName(field);
             Assert.Equal("dog2", field.text);
+
+            // Audio items show the bundled blank picture and their names.
+            File.WriteAllBytes(Picked + "song.mp3", new byte[1]);
+            File.WriteAllBytes(Picked + "rec.wav", new byte[1]);
+            Stored(Data.ContentType.audio, Picked + "song.mp3");
+            Stored(Data.ContentType.audio, Picked + "rec.wav");
+            scene.Open(2);
+            Assert.Equal(new[] { "rec", "song" }, scene.Elements().Select(_e => _e.GetComponentInChildren<TMP_InputField>().text));
+            Assert.All(scene.Elements(), _e => Assert.Equal(1, _e.GetComponentInChildren<RawImage>().texture.width));
+            Assert.Empty(Host.Errors);
         }
 
         [Fact]
@@ -144,6 +154,7 @@ namespace Tests.Multimedia
             scene.Elements()[0].GetComponent<Button>().onClick.Invoke();
             Assert.True(Host.RunUntil(() => PlayerPrefs.GetString(Prefs.PPrefs_starterKit) == "Car//Boat//"));
             Host.RunFrames(2);
+            Assert.Null(Shown(scene.Modal.messageWindow));
             ArchiveContent car = Data.ArchiveModels.Single();
             Assert.Equal(new[] { car.id.ToString() }, scene.Elements().Select(_e => _e.name));
 

@@ -11,8 +11,8 @@ using System.Threading.Tasks;
 namespace UnityEngine.Networking
 {
     /// <summary>
-    /// A web request. http(s) goes through one shared HttpClient in the background; file:// URLs and
-    /// plain paths are read from disk. It is done (and its result, error and downloaded data are
+    /// A web request. http(s) goes through one shared HttpClient in the background; a GET of a file://
+    /// URL is read from disk; any other address reaches nothing. It is done (and its result, error and downloaded data are
     /// set) once the engine sees the work finished.
     /// </summary>
     public class UnityWebRequest : IDisposable
@@ -109,8 +109,18 @@ namespace UnityEngine.Networking
             {
                 throw new InvalidOperationException("UnityWebRequest has already been sent; its response cannot be changed");
             }
-            string path = LocalPath(m_Url);
-            m_Task = path != null ? Task.FromResult(ReadFile(path)) : SendHttpAsync(m_Cancel.Token);
+            if (m_Method == "GET" && m_Url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                m_Task = Task.FromResult(ReadFile(LocalPath(m_Url)));
+            }
+            else if (m_Url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || m_Url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                m_Task = SendHttpAsync(m_Cancel.Token);
+            }
+            else
+            {
+                m_Task = Task.FromResult(new Outcome { result = Result.ConnectionError, error = "Cannot resolve destination host" });
+            }
             return new UnityWebRequestAsyncOperation(this);
         }
 
@@ -142,20 +152,16 @@ namespace UnityEngine.Networking
             m_Done = true;
         }
 
-        // The file path of a file:// URL or a plain path; null for a web address.
+        // The file path of a file:// URL.
         private static string LocalPath(string _url)
         {
-            if (_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            string path = Uri.UnescapeDataString(_url.Substring("file://".Length));
+            // "file:///C:/x" on Windows; "file:////x" (an absolute path after "file:///") is "/x".
+            if (path.Length > 2 && path[0] == '/' && path[2] == ':')
             {
-                string path = Uri.UnescapeDataString(_url.Substring("file://".Length));
-                // "file:///C:/x" on Windows; "file:////x" (an absolute path after "file:///") is "/x".
-                if (path.Length > 2 && path[0] == '/' && path[2] == ':')
-                {
-                    return path.Substring(1);
-                }
-                return path.StartsWith("/") ? "/" + path.TrimStart('/') : path;
+                return path.Substring(1);
             }
-            return _url.Contains("://") ? null : _url;
+            return path.StartsWith("/") ? "/" + path.TrimStart('/') : path;
         }
 
         private static Outcome ReadFile(string _path)

@@ -237,40 +237,10 @@ namespace UnityEngine.UI
             DoStateTransition(currentSelectionState, false);
         }
 
+        // The engine tints the graphic's renderer and never Graphic.color, which belongs to the app;
+        // nothing is drawn here, so the base transition does nothing.
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
-            if (!gameObject.activeInHierarchy)
-            {
-                return;
-            }
-
-            Color _tintColor;
-            switch (state)
-            {
-                case SelectionState.Normal:
-                    _tintColor = m_Colors.normalColor;
-                    break;
-                case SelectionState.Highlighted:
-                    _tintColor = m_Colors.highlightedColor;
-                    break;
-                case SelectionState.Pressed:
-                    _tintColor = m_Colors.pressedColor;
-                    break;
-                case SelectionState.Selected:
-                    _tintColor = m_Colors.selectedColor;
-                    break;
-                case SelectionState.Disabled:
-                    _tintColor = m_Colors.disabledColor;
-                    break;
-                default:
-                    _tintColor = Color.black;
-                    break;
-            }
-
-            if (m_Transition == Transition.ColorTint && m_TargetGraphic != null)
-            {
-                m_TargetGraphic.color = _tintColor;
-            }
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace com.pelvania.inventor
     {
         /// <summary>
         /// Calls back 1 when the zip was imported and the archive saved, 0 on failure; the zip
-        /// is deleted either way.
+        /// is deleted and the message window closed either way.
         /// </summary>
         public IEnumerator ImportArchiveFiles(Action<int> _onDone)
         {
@@ -47,6 +47,8 @@ namespace com.pelvania.inventor
                 if (File.Exists(zip))
                     File.Delete(zip);
             }
+            // The import has ended: the caller's message window closes.
+            ModalWindowHandler.Instance.Finished = true;
             _onDone(result);
         }
 

@@ -18,7 +18,7 @@ namespace com.pelvania.common.utils
     //   models/<ext>/<name>.<ext>     3D models by extension, .glb under models/gltf/ (type "model")
     //   <folder>/thumbnails/<file>    an item's preview, named by its thumbnail field
     // An item's file is <folder><name>.<extension> (extension lower case, no dot); an item
-    // without a thumbnail is shown by its own file.
+    // without a thumbnail is shown by its own file, an audio item by Utils.audio_thumbnail.
     public static class FilesHelper
     {
         private const string ThumbnailsFolder = "thumbnails/";
@@ -106,12 +106,13 @@ namespace com.pelvania.common.utils
         }
 
         /// <summary>
-        /// The picture that shows an archive item: its thumbnail, or the file itself.
+        /// The picture that shows an archive item: its thumbnail, or the file itself (a sound is no
+        /// picture: audio items get the bundled placeholder).
         /// </summary>
         public static string GetThumbnailURL(ArchiveContent _content)
         {
             if (string.IsNullOrEmpty(_content.thumbnail))
-                return GetContentURL(_content);
+                return _content.type == "audio" ? Utils.audio_thumbnail : GetContentURL(_content);
             return GetFolder(_content) + ThumbnailsFolder + _content.thumbnail;
         }
 

@@ -24,6 +24,8 @@ namespace com.pelvania.common.utils
         public static readonly string local_assets_path = Application.streamingAssetsPath + "/";
         public static readonly string local_server_assets = local_assets_path + "LocalServer.zip";
         public static readonly string local_server_zip = local_path + "LocalServer.zip";
+        // Blank picture shown for audio items, which have no thumbnail.
+        public static readonly string audio_thumbnail = local_assets_path + "audio_thumbnail.png";
 
         public const string project_json = "projects.json";     // legacy plain form
         public const string project_data = "projects.data";     // encrypted with the projs keys
