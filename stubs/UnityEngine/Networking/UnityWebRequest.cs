@@ -12,8 +12,8 @@ namespace UnityEngine.Networking
 {
     /// <summary>
     /// A web request. http(s) goes through one shared HttpClient in the background; a GET of a file://
-    /// URL is read from disk; any other address reaches nothing. It is done (and its result, error and downloaded data are
-    /// set) once the engine sees the work finished.
+    /// URL is read from disk; any other address reaches nothing. It is done (and its result, error and
+    /// downloaded data are set) once the engine sees the work finished.
     /// </summary>
     public class UnityWebRequest : IDisposable
     {
