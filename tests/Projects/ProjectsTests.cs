@@ -110,7 +110,7 @@ namespace Tests.Projects
             Assert.True(view.noScenesMessage.activeSelf);
             Assert.Equal(new[] { "Templates" }, Grid());
             Assert.True(Active(view.markerButtons) && Active(view.markerlessButtons));
-            Assert.False(view.Initialized);
+            Assert.True(view.Initialized);
 
             main.SelectTemplate(5);
             Assert.Equal(1, Data.CurrentProject.type);
@@ -257,6 +257,18 @@ namespace Tests.Projects
             Assert.True(group.blocksRaycasts);
             view.ShowHideTags();
             Assert.Equal(0, group.alpha);
+        }
+
+        [Fact]
+        public void SavedProjectWithoutTagsTakesOne()
+        {
+            project.tags = new string[0];
+            Open();
+            Tag("art").isOn = true;
+
+            Assert.Equal(new[] { "art" }, project.tags);
+            Assert.Equal(new[] { "art" }, Saved()[1].tags);
+            Assert.Equal(Text("tag_art") + " ", view.tagsText.text);
         }
     }
 }

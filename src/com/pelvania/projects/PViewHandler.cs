@@ -97,9 +97,12 @@ namespace com.pelvania.projects
         /// </summary>
         public void InitializeTagsPanel()
         {
-            // Returns before setting Initialized, so a project with no tags leaves it false.
+            // A project with no tags switches no toggle on, so it is ready at once.
             if (Data.CurrentProject.tags == null || Data.CurrentProject.tags.Length == 0)
+            {
+                Initialized = true;
                 return;
+            }
 
             List<string> lTags = new List<string>(Data.CurrentProject.tags);
 
