@@ -69,8 +69,7 @@ namespace UnityEngine.UI
 
     /// <summary>
     /// Base of the UI controls: works out the selection state from the pointer, the selection and
-    /// interactable, and calls DoStateTransition on every change. The colour tint is set at once on
-    /// the target graphic's color (no fade, no renderer).
+    /// interactable, and calls DoStateTransition on every change (no renderer, so no tint of its own).
     /// </summary>
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler,
         ISelectHandler, IDeselectHandler
