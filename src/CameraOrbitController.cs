@@ -44,13 +44,14 @@ public class CameraOrbitController : MonoBehaviour
 			float moveAngleV = moveSpeed * Input.GetAxis("Mouse X");
 			float moveAngleH = moveSpeed * Input.GetAxis("Mouse Y");
 
+			// Each axis drops one component, so the pan does not depend on where the rig stands.
 			Vector3 axis = transform.forward;
-			axis.z = transform.position.z;
+			axis.z = 0f;
 			axis.Normalize();
 			target.GetChild(0).Translate(axis * moveAngleH);
 
 			axis = transform.right;
-			axis.x = transform.position.x;
+			axis.x = 0f;
 			axis.Normalize();
 
 			target.GetChild(0).Translate(axis * moveAngleV);

@@ -23,8 +23,8 @@ public class CameraPanZoomOrbit : MonoBehaviour
     public float panSpeed = 0.15f;
     public float zoomDampening = 5.0f;
 
-    private readonly float widthRatio = Screen.width / 1280;
-    private readonly float heightRatio = Screen.height / 1280;
+    private float widthRatio;
+    private float heightRatio;
 
     private float xDeg = 0.0f;
     private float yDeg = 0.0f;
@@ -83,10 +83,14 @@ public class CameraPanZoomOrbit : MonoBehaviour
         initialTargetPosition = target.position;
         initialTargetRotation = target.rotation;
 
-        // Seeds the orbit angles as unsigned angles (0 to 180) between the world axes and the
-        // camera axes.
-        xDeg = Vector3.Angle(Vector3.right, transform.right);
-        yDeg = Vector3.Angle(Vector3.up, transform.up);
+        // Seeds the orbit angles as signed angles (-180 to 180) between the world axes and the
+        // camera axes: yaw around up, pitch around the camera's right.
+        xDeg = Vector3.SignedAngle(Vector3.right, transform.right, Vector3.up);
+        yDeg = Vector3.SignedAngle(Vector3.up, transform.up, transform.right);
+
+        // Screen is read here, not in a field initializer, which runs in the constructor.
+        widthRatio = Screen.width / 1280f;
+        heightRatio = Screen.height / 1280f;
     }
 
     /*
@@ -146,10 +150,6 @@ public class CameraPanZoomOrbit : MonoBehaviour
             if (isOverUI)
                 return;
 
-            // mouse X and Y determines the amount to move around the target
-            xDeg += Input.GetAxis("Mouse X") * xSpeed * 0.02f;
-            yDeg -= Input.GetAxis("Mouse Y") * ySpeed * 0.02f;
-
             if (transform.GetComponent<RuntimeGizmos.TransformGizmo>().IsTransforming)
                 return;
 
@@ -159,6 +159,11 @@ public class CameraPanZoomOrbit : MonoBehaviour
                 if (gizmoGO.GetComponent<Selection3DHandler>().Rotating || gizmoGO.GetComponent<Selection3DHandler>().Scaling)
                     return;
             }
+
+            // mouse X and Y determines the amount to move around the target; a drag taken by a
+            // gizmo or handle adds nothing.
+            xDeg += Input.GetAxis("Mouse X") * xSpeed * 0.02f;
+            yDeg -= Input.GetAxis("Mouse Y") * ySpeed * 0.02f;
 
             // limit the vertical rotation so the camera cannot move past the yMinLimit and yMaxLimit
             yDeg = ClampAngle(yDeg, yMinLimit, yMaxLimit);
@@ -236,8 +241,8 @@ public class CameraPanZoomOrbit : MonoBehaviour
         position = initialPosition;
         rotation = currentRotation = desiredRotation = initialRotation;
 
-        xDeg = Vector3.Angle(Vector3.right, transform.right);
-        yDeg = Vector3.Angle(Vector3.up, transform.up);
+        xDeg = Vector3.SignedAngle(Vector3.right, transform.right, Vector3.up);
+        yDeg = Vector3.SignedAngle(Vector3.up, transform.up, transform.right);
     }
 
     /// <summary>

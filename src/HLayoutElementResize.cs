@@ -49,12 +49,12 @@ public class HLayoutElementResize : MonoBehaviour
             }
             if (removeLeft)
             {
-                // padding.left is an int, so this division truncates, e.g. 10 / 3 removes 3.
-                _width -= (transform.GetComponentInParent<UnityEngine.UI.HorizontalLayoutGroup>().padding.left / transform.parent.childCount);
+                // padding.left is an int, so the share is taken in floats, e.g. 10 / 3 removes 3.33.
+                _width -= (transform.GetComponentInParent<UnityEngine.UI.HorizontalLayoutGroup>().padding.left / (float)transform.parent.childCount);
             }
             if (removeRight)
             {
-                _width -= (transform.GetComponentInParent<UnityEngine.UI.HorizontalLayoutGroup>().padding.right / transform.parent.childCount);
+                _width -= (transform.GetComponentInParent<UnityEngine.UI.HorizontalLayoutGroup>().padding.right / (float)transform.parent.childCount);
             }
         }
 

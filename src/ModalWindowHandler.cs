@@ -491,6 +491,14 @@ public class ModalWindowHandler : MonoBehaviour
         acceptWindow.GetComponent<CanvasGroup>().alpha = 0;
         acceptWindow.GetComponent<CanvasGroup>().blocksRaycasts = false;
 
+        // The tips, AR setup and tap windows close too, and the backdrop gets its 180 alpha back.
+        foreach (GameObject window in new GameObject[] { tipsARVRWindow, stdTipsARVRWindow, arCoreWindow, tipsTapWindow })
+        {
+            window.GetComponent<CanvasGroup>().alpha = 0;
+            window.GetComponent<CanvasGroup>().blocksRaycasts = false;
+        }
+        mainPanel.GetComponent<Image>().color = new Color32(0, 0, 0, 180);
+
         HideMainPanel();
     }
 

@@ -62,16 +62,22 @@ public class UINavigation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Skips inactive elements and wraps past the end: with 3 elements and next 3, element 0 is
-	/// selected. Input fields are also clicked and activated so typing starts at once.
+	/// Skips inactive elements and wraps past the end: with 3 elements and next 3, the first
+	/// active element from 0 is selected. Input fields are also clicked and activated so typing
+	/// starts at once.
 	/// </summary>
 	private void SelectNext()
 	{
 		while (next < uiElements.Count && !uiElements[next].activeInHierarchy)
 			next++;
 
+		// After wrapping, inactive elements at the start are skipped too.
 		if (next >= uiElements.Count)
+		{
 			next = 0;
+			while (next < uiElements.Count - 1 && !uiElements[next].activeInHierarchy)
+				next++;
+		}
 
 		system.SetSelectedGameObject(uiElements[next], new BaseEventData(system));
 

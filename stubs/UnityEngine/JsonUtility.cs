@@ -13,9 +13,10 @@ namespace UnityEngine
 {
     /// <summary>
     /// Unity's JSON serializer over System.Text.Json: the serialized fields (public, or [SerializeField])
-    /// of [Serializable] classes and structs, base class fields first; enums as numbers. Like Unity,
-    /// ToJson writes null strings as "", null arrays and lists as [] and null objects as a new instance;
-    /// FromJson leaves the fields absent from the text at their constructor values.
+    /// of [Serializable] classes and structs, fields of [Serializable] base classes first; enums as
+    /// numbers. Like Unity, ToJson writes null strings as "", null arrays and lists as [] and null
+    /// objects as a new instance; FromJson leaves the fields absent from the text at their constructor
+    /// values.
     /// </summary>
     public static class JsonUtility
     {
@@ -93,7 +94,11 @@ namespace UnityEngine
             // Engine base classes (MonoBehaviour and up) hold nothing that is written.
             for (Type t = _type; t != null && t != typeof(object) && !(t.Assembly == typeof(Object).Assembly && typeof(Object).IsAssignableFrom(t)); t = t.BaseType)
             {
-                chain.Insert(0, t);
+                // A plain base class adds its fields only when it is [Serializable] too.
+                if (t == _type || t.IsDefined(typeof(SerializableAttribute), false) || typeof(Object).IsAssignableFrom(t))
+                {
+                    chain.Insert(0, t);
+                }
             }
             List<FieldInfo> fields = new List<FieldInfo>();
             foreach (Type t in chain)

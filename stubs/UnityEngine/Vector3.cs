@@ -74,7 +74,7 @@ namespace UnityEngine
         }
 
         // Unsigned angle in degrees.
-        public static float Angle(Vector3 _from, Vector3 _to)
+        private static float Angle(Vector3 _from, Vector3 _to)
         {
             float denominator = (float)Math.Sqrt(_from.sqrMagnitude * _to.sqrMagnitude);
             if (denominator < 1e-15f)
@@ -83,6 +83,13 @@ namespace UnityEngine
             }
             float dot = Mathf.Clamp(Dot(_from, _to) / denominator, -1f, 1f);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+        }
+
+        // Angle in degrees from _from to _to, negative when the turn goes against _axis.
+        public static float SignedAngle(Vector3 _from, Vector3 _to, Vector3 _axis)
+        {
+            float angle = Angle(_from, _to);
+            return Dot(_axis, Cross(_from, _to)) < 0f ? -angle : angle;
         }
 
         public static Vector3 Scale(Vector3 _a, Vector3 _b)

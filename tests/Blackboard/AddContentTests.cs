@@ -106,6 +106,12 @@ namespace Tests.Blackboard
             Assert.Empty(Directory.GetFiles(Utils.audio_path));
             byte[] wav = File.ReadAllBytes(archive + "audios/REC-1.wav");
             Assert.Equal((2, 8000), (BitConverter.ToInt16(wav, 22), BitConverter.ToInt32(wav, 24)));
+
+            // A destroyed loader stores no more recordings.
+            UnityEngine.Object.Destroy(board.Loader.gameObject);
+            Host.RunFrame();
+            MultimediaHelper.Instance.onFinished.Invoke(clip);
+            Assert.Equal(3, Data.Archive.items.Length);
         }
 
         [Fact]

@@ -65,8 +65,9 @@ namespace Tests.Blackboard
             Drag(0, 1, 10, 1);
             Near(new Vector3(0, 16, 106), rig.transform.eulerAngles);
 
+            // Panning does not depend on where the rig stands.
             rig.transform.eulerAngles = new Vector3(0, 0, 90);
-            rig.transform.position = Vector3.zero;
+            rig.transform.position = new Vector3(3, 0, 4);
             Drag(2, 1, 0, 1);
             Near(new Vector3(0, 0.5f, 0), target.GetChild(0).localPosition);
 
@@ -114,6 +115,9 @@ namespace Tests.Blackboard
             Drag(0, 5, 5, 10);
             Near(new Vector3(0, 0, -10), orbit.transform.position);
             orbit.GetComponent<RuntimeGizmos.TransformGizmo>().IsTransforming = false;
+            // Drags taken by handles or the gizmo leave no turn behind.
+            Drag(0, 0, 0, 10);
+            Near(new Vector3(0, 0, -10), orbit.transform.position);
             Drag(0, 5, 5, 10);
             Assert.NotEqual(new Vector3(0, 0, -10), orbit.transform.position);
 
@@ -122,6 +126,12 @@ namespace Tests.Blackboard
             Assert.Equal(0.6f, orbit.desiredDistance);
             orbit.RotateFromGizmo(30, 10);
             Near(new Vector3(10, 30, 0), orbit.transform.eulerAngles);
+
+            // A camera turned left and up keeps its pose when a drag starts.
+            orbit.transform.rotation = Quaternion.Euler(-20, -30, 0);
+            orbit.Init();
+            Drag(0, 0, 0, 10);
+            Near(new Vector3(340, 330, 0), orbit.transform.eulerAngles);
         }
     }
 }

@@ -83,6 +83,10 @@ namespace Tests.Blackboard
             bottom.OnSelected(bottom.buttons[7].GetComponent<Button>());
             bottom.OnSelected(bottom.buttons[4].GetComponent<Button>());
             Assert.Equal(new[] { 6, 7 }, Enumerable.Range(0, 12).Where(_i => Pressed(bottom.buttons[_i])));
+            // Outside a handler family the earlier alignment is released too.
+            handler.textButtons5.Clear();
+            bottom.OnSelected(bottom.buttons[8].GetComponent<Button>());
+            Assert.Equal(new[] { 6, 8 }, Enumerable.Range(0, 12).Where(_i => Pressed(bottom.buttons[_i])));
 
             GameObject audio = Build.Go("bell.wav");
             AudioSource source = audio.AddComponent<AudioSource>();

@@ -101,7 +101,7 @@ namespace Tests.Common
 
             Host.RunFrames(2);
             Assert.Equal(new Vector2(178, 0), only.GetComponent<RectTransform>().sizeDelta);
-            Assert.Equal(new Vector2(187, 0), shared.GetComponent<RectTransform>().sizeDelta);
+            Assert.Equal(new Vector2(186, 0), shared.GetComponent<RectTransform>().sizeDelta);
             Assert.Equal((7, 7, 0f), (groups[1].padding.left, groups[1].padding.right, groups[1].spacing));
             Assert.Equal(new Vector2(87.5f, 87.5f), groups[1].transform.GetChild(0).GetComponent<RectTransform>().sizeDelta);
             Assert.Equal((0, 60f), (groups[3].padding.left, groups[3].spacing));

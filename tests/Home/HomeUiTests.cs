@@ -170,6 +170,11 @@ namespace Tests.Home
             Host.RunFrames(2);
 
             Assert.Equal("arcore tap", answer);
+
+            // Another window closes the tap window and brings the backdrop back.
+            modal.ShowTapWindow(() => answer += " again");
+            modal.ShowMessageWindow("", "M");
+            Assert.Equal((0f, 180), (modal.tipsTapWindow.GetComponent<CanvasGroup>().alpha, ((Color32)modal.mainPanel.GetComponent<Image>().color).a));
         }
 
         [Fact]

@@ -115,16 +115,20 @@ namespace Tests.Home
         }
 
         [Fact]
-        public void LaterRun_WithoutArchiveFile_UnpacksTheServerAgain()
+        public void LaterRun_WithoutArchiveFile_UnpacksTheServerAgain_AndKeepsTheProjects()
         {
             Directory.CreateDirectory(Utils.local_server);
             Directory.CreateDirectory(Utils.local_path + "Other");
+            Data.AllProjects = new Projects { projects = new[] { new Project { id = 5 } } };
+            Data.SaveProjects();
+            Data.AllProjects = null;
             PlayerPrefs.SetFloat(Prefs.PPrefs_AppVersion4, 4);
 
             StartUp();
 
             Assert.Contains("NO ARCHIVE FILE", Host.Errors);
-            Assert.False(Directory.Exists(Utils.local_path + "Other"));
+            Assert.True(Directory.Exists(Utils.local_path + "Other"));
+            Assert.Equal(5, Assert.Single(Data.AllProjects.projects).id);
             Assert.Empty(Data.Archive.items);
         }
     }

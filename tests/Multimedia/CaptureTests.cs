@@ -127,6 +127,8 @@ namespace Tests.Multimedia
             scene.Main.SetVideoName(field);
             Assert.Equal(Path.GetFileNameWithoutExtension(Data.LastVideo), field.text);
 
+            // An earlier recording of that name is replaced.
+            File.WriteAllText(MultimediaHelper.VideosPath + "trip.mp4", "");
             field.text = "trip";
             scene.Main.SaveVideo(field);
             Assert.True(Host.RunUntil(() => Data.ArchiveVideos.Count == 1, 20));

@@ -27,17 +27,8 @@ namespace Tests.Projects
 
         public static ModalWindowHandler Modal()
         {
-            GameObject root = Go("ModalWindow", null, false);
-            ModalWindowHandler modal = root.AddComponent<ModalWindowHandler>();
-            modal.mainPanel = Window("Main", root);
-            modal.messageWindow = Window("Message", root);
-            modal.cancelOkWindow = Window("CancelOk", root);
-            modal.acceptWindow = Window("Accept", root);
-            modal.dontShowButton = Go("DontShow", modal.acceptWindow);
-            Add<Toggle>("Toggle", modal.dontShowButton);
-            root.SetActive(true);
             Add<EventSystem>("EventSystem", null);
-            return modal;
+            return Tests.Home.HomeServerScene.Modal();
         }
 
         // The text of the accept window, "" while it is hidden.
@@ -71,16 +62,6 @@ namespace Tests.Projects
             Data.AllProjects = new com.pelvania.common.server.Projects { projects = _projects };
             Data.SaveArchive();
             Data.SaveProjects();
-        }
-
-        private static GameObject Window(string _name, GameObject _parent)
-        {
-            GameObject window = Go(_name, _parent);
-            window.AddComponent<CanvasGroup>();
-            GameObject texts = Go("Texts", window);
-            Add<TextMeshProUGUI>("title", texts);
-            Add<TextMeshProUGUI>("message", texts);
-            return window;
         }
     }
 }

@@ -253,6 +253,11 @@ namespace Tests.Projects
             Assert.Equal(Text("tag_art") + " ", view.tagsText.text);
             Assert.Equal(new[] { "art" }, Saved()[1].tags);
 
+            // Opening another project starts from a clear panel.
+            Data.CurrentProject = new Project { id = 2, tags = new[] { "math" } };
+            view.Initialize(true);
+            Assert.Equal((Text("tag_math") + " ", false), (view.tagsText.text, Tag("art").isOn));
+
             view.ShowHideTags();
             Assert.True(group.blocksRaycasts);
             view.ShowHideTags();

@@ -142,8 +142,10 @@ namespace Tests.Viewer
             Host.RunFrames(2);
             Assert.Equal(1, PlayerPrefs.GetInt(Prefs.PPrefs_betaMaxProjects));
 
+            // A reload while the grid waits for a thumbnail replaces that load.
             inventor.LoadProjectGrid();
-            Host.RunFrame();
+            inventor.LoadProjectGrid();
+            Host.RunFrames(20);
             Assert.True(Host.RunUntil(() => inventor.projectsSV.transform.childCount == 6));
             Assert.Equal(new[] { "Import", "Sample", "Header", "3", "2", "1" }, Names(inventor.projectsSV));
         }

@@ -62,12 +62,14 @@ namespace com.pelvania.blackboard
                 }
                 else if (keepButtons2.Contains(_button))
                 {
-                    // Releases the earlier group member from the list before the new one is added;
-                    // only one is removed, because at most one is held.
+                    // Releases the earlier group member before the new one is added; only one is
+                    // released, because at most one is held. The strict release leaves its colours
+                    // alone when the handler has already restored them.
                     for (int x = previousButtons.Count - 1; x >= 0; x--)
                     {
                         if (keepButtons2.Contains(previousButtons[x]))
                         {
+                            GetComponentInParent<ButtonsHandler>().OnButtonReleased(previousButtons[x], true);
                             previousButtons.Remove(previousButtons[x]);
                             break;
                         }

@@ -117,15 +117,13 @@ namespace com.pelvania.blackboard
 
             if (_strict)
             {
-                // Strict mode only releases when some member of the family is active, so colours
-                // are not swapped on a button that was never pressed.
-                List<Button> family = FindFamily(_button);
-
+                // Strict mode only releases a button that is itself active, so colours are not
+                // swapped on a button that was never pressed.
                 bool found = false;
 
                 foreach (Button btn in activeButtons)
                 {
-                    if (family.Contains(btn))
+                    if (btn == _button)
                     {
                         found = true;
 

@@ -22,10 +22,12 @@ namespace com.pelvania.blackboard
 
         public Transform modelRoot;                                                //Where a model is placed to take its preview screenshot
 
+        private UnityAction<AudioClip> onAudioFinished;                           //Kept to be removed from the helper, which may outlive the board
+
         private void Start()
         {
             //Adds listener to multimedia helper to know when a new audio is available
-            Singleton<MultimediaHelper>.Instance.onFinished.AddListener((audioClip) =>
+            Singleton<MultimediaHelper>.Instance.onFinished.AddListener(onAudioFinished = (audioClip) =>
             {
                 //Deletes previous audios
                 if (!Directory.Exists(Utils.audio_path))
@@ -907,9 +909,12 @@ namespace com.pelvania.blackboard
 
         private void OnDestroy()
         {
-            // Removes the listeners added to this loader's own events.
+            // Removes the listeners added to this loader's own events, and its own from the helper.
             onElementLoaded.RemoveAllListeners();
             onElementFailed.RemoveAllListeners();
+            MultimediaHelper helper = FindObjectOfType<MultimediaHelper>();
+            if (helper != null)
+                helper.onFinished.RemoveListener(onAudioFinished);
         }
         #endregion
     }

@@ -168,6 +168,8 @@ namespace com.pelvania.blackboard
 		
 		public IEnumerator ShowPanel()
 		{			
+			// Counted as visible from the start, so a hide asked for during the fade-in runs.
+			visible = true;
 			float duration = 0.3f;
 			float normalizedTime = 0.0f;
 			

@@ -332,8 +332,9 @@ namespace com.pelvania.blackboard
         {
             isPanelActive = true;
 
-            //cancel remaining hide method call if any exist
+            //cancel remaining hide method call if any exist, and a hide fade still running
             CancelInvoke("OnUnselected");
+            StopAllCoroutines();
 
             GetComponent<CanvasGroup>().alpha = 1;
             GetComponent<CanvasGroup>().blocksRaycasts = true;

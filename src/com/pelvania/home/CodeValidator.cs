@@ -145,6 +145,7 @@ namespace com.pelvania.home
         public void CheckInvitationCode()
         {
             errorTextValidate.text = "";
+            errorTextRegister.text = "";
             // Clears any earlier registration entries before a new invitation check might open the
             // form again.
             ResetRegisterForm();

@@ -151,14 +151,18 @@ namespace com.pelvania.home
         }
 
         /// <summary>
-        /// Every subdirectory of local_path is deleted before unpacking, including stored projects
-        /// and PDFs, so this wipes local data when called on an existing install.
+        /// On a first run, with no local server yet, every subdirectory of local_path is deleted
+        /// before unpacking; an existing install keeps its projects and PDFs, and the unpacked
+        /// files replace only those of the same name.
         /// </summary>
         IEnumerator DownloadServer()
         {
-            foreach (string directory in Directory.GetDirectories(Utils.local_path))
+            if (!Directory.Exists(Utils.local_server))
             {
-                Directory.Delete(directory, true);
+                foreach (string directory in Directory.GetDirectories(Utils.local_path))
+                {
+                    Directory.Delete(directory, true);
+                }
             }
 
             yield return StartCoroutine(CopyFromStreamingAssets(Utils.local_server_assets, Utils.local_server_zip));
@@ -199,8 +203,8 @@ namespace com.pelvania.home
         IEnumerator InitializeArchive()
         {
             string _file = Utils.local_server_archive + Utils.archive_data;
-            // When the archive file is missing the whole server is unpacked again, which also
-            // deletes the project folders before the archive is read.
+            // When the archive file is missing the bundled server is unpacked again, which brings
+            // back an empty archive and keeps the projects.
             if (!File.Exists(_file))
             {
                 Debug.LogError("NO ARCHIVE FILE");

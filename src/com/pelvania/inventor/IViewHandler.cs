@@ -26,6 +26,8 @@ namespace com.pelvania.inventor
 
         int selectedProjCount = 0;
         Toggle toggle;
+        // The grid load running and the thumbnail load it waits for, stopped by a reload.
+        IEnumerator gridLoad, thumbnailLoad;
 
         // Start is called before the first frame update
         IEnumerator Start()
@@ -34,7 +36,7 @@ namespace com.pelvania.inventor
             // data are read.
             yield return null;
             IsMultiple = false;
-            StartCoroutine(LoadProjectGridCoroutine());
+            StartCoroutine(gridLoad = LoadProjectGridCoroutine());
             // startMessage helper
             if (PlayerPrefs.GetInt(Prefs.PPrefs_betaMaxProjects, 0) == 0
                 && Utils.inapp_maxProjects == 2)
@@ -84,7 +86,12 @@ namespace com.pelvania.inventor
 
         public void LoadProjectGrid()
         {
-            StartCoroutine(LoadProjectGridCoroutine());
+            // A load still waiting for a thumbnail is stopped, so only one fills the grid.
+            if (gridLoad != null)
+                StopCoroutine(gridLoad);
+            if (thumbnailLoad != null)
+                StopCoroutine(thumbnailLoad);
+            StartCoroutine(gridLoad = LoadProjectGridCoroutine());
         }
 
         public void OnTogglePressed(Toggle _toggle, int _count)
@@ -228,7 +235,7 @@ namespace com.pelvania.inventor
                 {
                     // Thumbnails load one at a time: each project waits for its image before the
                     // next button is created, so buttons appear in order rather than all at once.
-                    yield return StartCoroutine(Singleton<MultimediaHelper>.Instance.LoadImage(url, (texture) =>
+                    yield return StartCoroutine(thumbnailLoad = Singleton<MultimediaHelper>.Instance.LoadImage(url, (texture) =>
                     {
                         // A failed load leaves the RawImage disabled, so the button shows no
                         // thumbnail instead of a blank texture.

@@ -248,9 +248,11 @@ namespace com.pelvania.multimedia
       {
         _name = Path.GetFileNameWithoutExtension(Data.LastVideo);
       } 
-      // The file is always saved as ".mp4" in its own folder. File.Move throws if a file with that
-      // name already exists.
+      // The file is always saved as ".mp4" in its own folder. An earlier recording left there
+      // under that name is replaced, since File.Move does not overwrite.
       string _path = Path.GetFullPath(Path.GetDirectoryName(Data.LastVideo)) + "/" + _name + ".mp4";
+      if (!string.Equals(Path.GetFullPath(_path), Path.GetFullPath(Data.LastVideo), StringComparison.OrdinalIgnoreCase))
+        File.Delete(_path);
       File.Move(Data.LastVideo, _path);
       // Updated before SaveVideo so it stores the renamed path.
       Data.LastVideo = _path;

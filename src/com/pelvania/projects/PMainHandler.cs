@@ -256,13 +256,13 @@ namespace com.pelvania.projects
                         {
                             Directory.CreateDirectory(projects_path);
                         }
-                        // Adds the first free number when a file already exists. If "project_7"
-                        // exists, "project_70" or "project_71" is tried. The check looks at names
-                        // without ".jpg", and ".jpg" is added afterward.
-                        if (File.Exists(projects_path + filename))
+                        // Adds the first free number when a file already exists. If "project_7.jpg"
+                        // exists, "project_70.jpg" or "project_71.jpg" is tried; ".jpg" is added to
+                        // the name afterward.
+                        if (File.Exists(projects_path + filename + ".jpg"))
                         {
                             int i = 0;
-                            while (File.Exists(projects_path + filename + i.ToString()))
+                            while (File.Exists(projects_path + filename + i.ToString() + ".jpg"))
                             {
                                 i++;
                             }

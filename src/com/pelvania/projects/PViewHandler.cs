@@ -97,6 +97,11 @@ namespace com.pelvania.projects
         /// </summary>
         public void InitializeTagsPanel()
         {
+            // Starts from a clear panel, so labels and toggles of an earlier call don't stay.
+            tagsText.text = "";
+            foreach (var lToggle in tagsPanel.GetComponentsInChildren<Toggle>())
+                lToggle.isOn = false;
+
             // A project with no tags switches no toggle on, so it is ready at once.
             if (Data.CurrentProject.tags == null || Data.CurrentProject.tags.Length == 0)
             {
@@ -114,7 +119,6 @@ namespace com.pelvania.projects
                 if (lTags.Contains(lToggle.name.Remove(0, 4)))
                 {
                     lToggle.isOn = true;
-                    // Text is appended, not replaced, so calling this twice repeats the labels.
                     tagsText.text += lToggle.GetComponentInChildren<TextMeshProUGUI>().text + " ";
                 }
             }
@@ -199,9 +203,13 @@ namespace com.pelvania.projects
 
         private void EmptyGrid()
         {
-            // Stops at index 1 so child 0 is kept; only scene buttons are destroyed.
+            // Stops at index 1 so child 0 is kept; only scene buttons are destroyed, with the
+            // textures made for them.
             for (int i = scenesSV.transform.childCount - 1; i > 0; i--)
+            {
+                Destroy(scenesSV.transform.GetChild(i).GetComponentInChildren<RawImage>().texture);
                 Destroy(scenesSV.transform.GetChild(i).gameObject);
+            }
         }
 
         private void OnDestroy()

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -183,10 +184,10 @@ namespace com.pelvania.viewer
 
         public void ShowNextScene()
         {
-            // The current index is read back from the first character of the counter text, so this
-            // assumes the localized format begins with the index and that it has one digit. With
-            // 12 scenes, "10" reads as 1. If parsing fails, index is 0 and moves to 1.
-            int.TryParse(markerlessButtons.GetComponentInChildren<TextMeshProUGUI>().text.Substring(0,1), out int index);
+            // The current index is read back from the leading digits of the counter text, so this
+            // assumes the localized format begins with the index. With 12 scenes, "10/12" reads as
+            // 10. If parsing fails, index is 0 and moves to 1.
+            int.TryParse(string.Concat(markerlessButtons.GetComponentInChildren<TextMeshProUGUI>().text.TakeWhile(char.IsDigit)), out int index);
             index++;
             // Wraps after the last scene: with 4 scenes, 4 goes to 5 and is reset to 1.
             if (index == Data.CurrentProject.scenes.Length + 1)
@@ -196,7 +197,7 @@ namespace com.pelvania.viewer
         }
         public void ShowPreviousScene()
         {
-            int.TryParse(markerlessButtons.GetComponentInChildren<TextMeshProUGUI>().text.Substring(0, 1), out int index);
+            int.TryParse(string.Concat(markerlessButtons.GetComponentInChildren<TextMeshProUGUI>().text.TakeWhile(char.IsDigit)), out int index);
             index--;
             // Wraps before the first scene: with 4 scenes, 1 goes to 0 and becomes 4.
             if (index == 0)

@@ -114,9 +114,10 @@ namespace com.pelvania.common.server
     }
 
     /// <summary>
-    /// Base transform and display data for scene contents. It is not marked Serializable, but
-    /// JsonUtility serializes its fields through the Serializable subclasses.
+    /// Base transform and display data for scene contents. It is marked Serializable like its
+    /// subclasses, since JsonUtility writes a base class's fields only when it is marked too.
     /// </summary>
+    [System.Serializable]
     public class Content
     {
         public int id;
