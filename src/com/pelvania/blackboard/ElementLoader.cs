@@ -22,7 +22,7 @@ namespace com.pelvania.blackboard
 
         public Transform modelRoot;                                                //Where a model is placed to take its preview screenshot
 
-        private UnityAction<AudioClip> onAudioFinished;                           //Kept to be removed from the helper, which may outlive the board
+        private UnityAction<AudioClip> onAudioFinished;                            //Kept to be removed from the helper, which may outlive the board
 
         private void Start()
         {

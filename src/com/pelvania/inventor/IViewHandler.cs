@@ -36,7 +36,7 @@ namespace com.pelvania.inventor
             // data are read.
             yield return null;
             IsMultiple = false;
-            StartCoroutine(gridLoad = LoadProjectGridCoroutine());
+            LoadProjectGrid();
             // startMessage helper
             if (PlayerPrefs.GetInt(Prefs.PPrefs_betaMaxProjects, 0) == 0
                 && Utils.inapp_maxProjects == 2)
