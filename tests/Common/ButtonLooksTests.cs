@@ -10,7 +10,7 @@ using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    // J24: the button classes colour themselves for each state.
+    // The button classes colour themselves for each state.
     public class ButtonLooksTests
     {
         private static readonly Color Normal = new Color(1, 0, 0, 1);

@@ -8,7 +8,7 @@ using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    // J25: UINavigation moves the focus with Tab and clicks with keypad Enter.
+    // UINavigation moves the focus with Tab and clicks with keypad Enter.
     public class KeyboardNavigationTests
     {
         public KeyboardNavigationTests()

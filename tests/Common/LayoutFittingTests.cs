@@ -7,7 +7,7 @@ using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    // J26: the layout helpers size their objects from the rects around them.
+    // The layout helpers size their objects from the rects around them.
     public class LayoutFittingTests
     {
         public LayoutFittingTests()

@@ -8,7 +8,7 @@ using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    // J27: panels that close on outside clicks, check-box lists, scene buttons and the tags list.
+    // Panels that close on outside clicks, check-box lists, scene buttons and the tags list.
     public class PanelsAndListsTests
     {
         public PanelsAndListsTests()

@@ -5,7 +5,7 @@ using static Tests.Common.UiScene;
 
 namespace Tests.Common
 {
-    // Scripts that act at start: J28 labels, J29 AssetBundleManager and the WebGL tests.
+    // Scripts that act at start: the labels, AssetBundleManager and the WebGL tests.
     public class StartScriptsTests
     {
         public StartScriptsTests()

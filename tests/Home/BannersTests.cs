@@ -9,7 +9,7 @@ using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
-    // J3: the start-up stores the banners (bundled, or the server's when newer) and the home view shows them.
+    // The start-up stores the banners (bundled, or the server's when newer) and the home view shows them.
     public class BannersTests
     {
         public BannersTests()
@@ -28,7 +28,7 @@ namespace Tests.Home
             }
             Banners served = new Banners { version = 0, items = new[] { new Banner { id = 7 } } };
             server.Write("banners/banners.json", JsonUtility.ToJson(served));
-            // J2: the same version offers no update.
+            // The same version offers no update.
             server.Write("version.txt", Application.version);
 
             HMainHandler main = BuildHome();

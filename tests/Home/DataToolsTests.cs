@@ -10,7 +10,7 @@ namespace Tests.Home
 {
     using Projects = com.pelvania.common.server.Projects;
 
-    // J29: the data tools BannersTest, EncriptExample, DecriptExample and JsonHelper.
+    // The data tools BannersTest, EncriptExample, DecriptExample and JsonHelper.
     public class DataToolsTests
     {
         public DataToolsTests()

@@ -8,7 +8,7 @@ using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
-    // J5 links and exit, J6 scene change, J28 DestroyByTime.
+    // Links and exit, scene change, DestroyByTime.
     public class HomeUiTests
     {
         public HomeUiTests()
@@ -71,7 +71,7 @@ namespace Tests.Home
         }
     }
 
-    // J7: the one persistent modal window host.
+    // The one persistent modal window host.
     public class ModalWindowTests
     {
         private readonly ModalWindowHandler modal;

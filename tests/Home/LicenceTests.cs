@@ -8,7 +8,7 @@ using static Tests.Home.HomeServerScene;
 
 namespace Tests.Home
 {
-    // J4: the licence code gate, against the refusing stand-in server or no server at all.
+    // The licence code gate, against the refusing stand-in server or no server at all.
     public class LicenceTests
     {
         private readonly string codeFile = Utils.local_path + Utils.code_data;

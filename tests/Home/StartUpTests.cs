@@ -12,7 +12,7 @@ namespace Tests.Home
 {
     using Projects = com.pelvania.common.server.Projects;
 
-    // J1: HMainHandler's start-up, first and later runs, with the server down; J2: its update check first.
+    // HMainHandler's start-up, first and later runs, with the server down; its update check first.
     public class StartUpTests
     {
         public StartUpTests()
@@ -25,7 +25,7 @@ namespace Tests.Home
         {
             StartUp();
 
-            // J2 with the server down: the error is logged and no update is offered.
+            // The update check with the server down: the error is logged and no update is offered.
             Assert.Contains("Cannot connect to destination host", Host.Errors);
             Assert.Null(Shown(ModalWindowHandler.Instance.cancelOkWindow));
             Assert.Contains("SERVER NOT FOUND", Host.Errors);
