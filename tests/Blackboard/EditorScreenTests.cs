@@ -71,7 +71,7 @@ namespace Tests.Blackboard
             Assert.Equal(_pitch, Camera.main.transform.eulerAngles.x, 2);
             Assert.True(orbit.enabled && Camera.main.GetComponent<cakeslice.OutlineEffect>().enabled && Camera.main.GetComponent<RuntimeGizmos.TransformGizmo>().enabled);
             Assert.Equal(_farLabel, view.farClosePanel.activeSelf ? view.farClosePanel.GetComponentInChildren<TextMeshProUGUI>().text : null);
-            Assert.Equal(_type == 5 ? "Markerless area" : "", view.markerArea.text);
+            Assert.Equal(_type == (int)Data.SceneType.Surface ? "Markerless area" : "", view.markerArea.text);
             Assert.NotNull(view.GetComponentInChildren<Image>().sprite);
             Assert.Equal((Color)new Color32(0, 35, 53, 255), Camera.main.backgroundColor);
         }

@@ -269,9 +269,9 @@ namespace com.pelvania.blackboard
         /// </summary>
         public void ShowFarClose()
         {
-            // Type 1 moves the camera nearer or farther; types 2 to 4 spread or close the markers;
-            // any other type hides the panel.
-            if ((int)Data.CurrentScene.type == 1)
+            // The Camera type moves the camera nearer or farther; the Interaction types spread or
+            // close the markers; any other type hides the panel.
+            if (Data.CurrentScene.type == (int)Data.SceneType.Camera)
             {
                 farClosePanel.SetActive(true);
                 // Relies on the panel holding at least two TMP labels, the first for the far
@@ -279,7 +279,7 @@ namespace com.pelvania.blackboard
                 farClosePanel.GetComponentsInChildren<TextMeshProUGUI>()[0].text = LanguageHandler.Instance.GetString("far");
                 farClosePanel.GetComponentsInChildren<TextMeshProUGUI>()[1].text = LanguageHandler.Instance.GetString("close");
             }
-            else if ((int)Data.CurrentScene.type == 2 || (int)Data.CurrentScene.type == 3 || (int)Data.CurrentScene.type == 4)
+            else if (Data.CurrentScene.type == (int)Data.SceneType.Interaction2 || Data.CurrentScene.type == (int)Data.SceneType.Interaction3 || Data.CurrentScene.type == (int)Data.SceneType.Interaction4)
             {
                 farClosePanel.SetActive(true);
                 farClosePanel.GetComponentsInChildren<TextMeshProUGUI>()[0].text = LanguageHandler.Instance.GetString("separated");
@@ -297,7 +297,7 @@ namespace com.pelvania.blackboard
         /// <param name="_isFar"> if the 3D object should be far or close </param>
         public void SwitchFarClose(bool _isFar)
         {
-            if ((int)Data.CurrentScene.type == 1)
+            if (Data.CurrentScene.type == (int)Data.SceneType.Camera)
             {
                 if (_isFar)
                 {

@@ -66,10 +66,10 @@ namespace com.pelvania.multimedia
 
     private void Update()
     {
-      // Escape returns to scene 0 from any panel.
+      // Escape returns to the Home scene from any panel.
       if (Input.GetKeyDown(KeyCode.Escape))
       {
-        viewHandler.LoadScene(0);
+        viewHandler.LoadScene(ViewHandler.SCENES.Home);
       }
     }
 

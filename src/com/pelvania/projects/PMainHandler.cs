@@ -37,7 +37,7 @@ namespace com.pelvania.projects
         {
             // It is OK to mix "old" Input Manager with new system
             if (Input.GetKeyDown(KeyCode.Escape))
-                CheckProjectName(2);
+                CheckProjectName((int)ViewHandler.SCENES.Inventor);
         }
 
         // ---------------------------------------------------------------
@@ -96,10 +96,11 @@ namespace com.pelvania.projects
         public void SelectTemplate(int _template)
         {
             // The project type is set only while the project is new or has no scenes, so adding
-            // scenes never changes an existing project's type. Template 5 makes it markerless.
+            // scenes never changes an existing project's type. The Surface template makes it
+            // markerless.
             if (Data.CurrentProject.id == -1 || Data.CurrentProject.scenes == null || Data.CurrentProject.scenes.Length == 0)
             {
-                if (_template == 5)
+                if (_template == (int)Data.SceneType.Surface)
                     Data.CurrentProject.type = 1; // markerless
                 else
                     Data.CurrentProject.type = 0; // marker
