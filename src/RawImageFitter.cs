@@ -50,7 +50,7 @@ public class RawImageFitter : MonoBehaviour
             // Turns 0 into a multiplier of 1, i.e. full size.
             _fitMultiplier = 1 - _fitMultiplier; // Get final fit multiplier
 
-            float _imageRatio = (float)_image.texture.width / (float)_image.texture.height; // Get image ratio
+            float _imageRatio = (float)_image.texture.width / _image.texture.height; // Get image ratio
 
             Rect _rectTransformAdjusted = new Rect(0, 0, _parentRectTransform.rect.width, _parentRectTransform.rect.height); // Get the parent container's width and height
             if (Mathf.RoundToInt(_thisRectTransform.eulerAngles.z) % 180 == 90) //If the image is rotated 90 or 270 degrees...

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): plain, runs the app's code; not the real engine.
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
@@ -193,7 +192,7 @@ namespace UnityEngine.Networking
                         int code = (int)response.StatusCode;
                         if (code >= 400)
                         {
-                            string reason = string.IsNullOrEmpty(response.ReasonPhrase) ? ((HttpStatusCode)code).ToString() : response.ReasonPhrase;
+                            string reason = string.IsNullOrEmpty(response.ReasonPhrase) ? response.StatusCode.ToString() : response.ReasonPhrase;
                             return new Outcome { body = body, result = Result.ProtocolError, error = "HTTP/1.1 " + code + " " + reason };
                         }
                         return new Outcome { body = body, result = Result.Success };

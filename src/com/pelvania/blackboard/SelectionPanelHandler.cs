@@ -138,15 +138,15 @@ namespace com.pelvania.blackboard
 
                         // A texture wider than the slot is fitted by width, others by height; e.g.
                         // 1600x900 in a square slot: 1.78 > 1, so width.
-                        if ((float)texture.width / (float)texture.height > actThumbnail.GetComponent<RectTransform>().rect.width / actThumbnail.GetComponent<RectTransform>().rect.height)
+                        if ((float)texture.width / texture.height > actThumbnail.GetComponent<RectTransform>().rect.width / actThumbnail.GetComponent<RectTransform>().rect.height)
                         {
                             actThumbnail.GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;
-                            actThumbnail.GetComponent<AspectRatioFitter>().aspectRatio = (float)texture.width / (float)texture.height;
+                            actThumbnail.GetComponent<AspectRatioFitter>().aspectRatio = (float)texture.width / texture.height;
                         }
                         else
                         {
                             actThumbnail.GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.HeightControlsWidth;
-                            actThumbnail.GetComponent<AspectRatioFitter>().aspectRatio = (float)texture.width / (float)texture.height;
+                            actThumbnail.GetComponent<AspectRatioFitter>().aspectRatio = (float)texture.width / texture.height;
                         }
 
                         actThumbnail.GetComponent<RawImage>().enabled = true;

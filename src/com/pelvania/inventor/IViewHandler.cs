@@ -218,13 +218,13 @@ namespace com.pelvania.inventor
             for (int i = Data.AllProjects.projects.Length - 1; i >= 0; i--)
             {
                 Project currentProj = Data.AllProjects.projects[i];
-                GameObject proj_button = Instantiate(projectButton) as GameObject;
+                GameObject proj_button = Instantiate(projectButton);
                 proj_button.SetActive(true);
                 proj_button.transform.SetParent(projectsSV.transform, false);
                 proj_button.name = currentProj.id.ToString();
                 proj_button.GetComponentInChildren<RawImage>().enabled = false;
 
-                String projectName = currentProj.name.ToString();
+                String projectName = currentProj.name;
                 if (projectName == "")   // aavoid empty name on projects
                     projectName = LanguageHandler.Instance.GetString("new_project");
                 proj_button.GetComponentInChildren<TextMeshProUGUI>().text = projectName;

@@ -403,7 +403,7 @@ namespace com.pelvania.multimedia
         private IEnumerator DownloadSelectedZip(string _name)
         {
             
-            yield return base.StartCoroutine(common.utils.Singleton<common.server.Demo3DModelHandler>.Instance.DownloadSelectedZip(_name,
+            yield return StartCoroutine(common.utils.Singleton<common.server.Demo3DModelHandler>.Instance.DownloadSelectedZip(_name,
             (ok) => 
             {
                 if(ok == 1)

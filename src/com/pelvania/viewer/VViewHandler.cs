@@ -221,7 +221,7 @@ namespace com.pelvania.viewer
                 // flashes.
                 proj_button.GetComponentInChildren<RawImage>().enabled = false;
                 //Name
-                string name = Data.AllProjects.projects[i].name.ToString();
+                string name = Data.AllProjects.projects[i].name;
                 // An empty name is replaced by the localized placeholder text only here; the
                 // stored name stays empty.
                 if (name == "")
