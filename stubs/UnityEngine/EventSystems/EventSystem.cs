@@ -169,8 +169,7 @@ namespace UnityEngine.EventSystems
                 {
                     return;
                 }
-                GameObject _old = m_CurrentSelected;
-                Execute<IDeselectHandler>(_old, h => h.OnDeselect(pointer));
+                Execute<IDeselectHandler>(m_CurrentSelected, h => h.OnDeselect(pointer));
                 m_CurrentSelected = selected;
                 Execute<ISelectHandler>(selected, h => h.OnSelect(pointer));
             }

@@ -323,8 +323,7 @@ namespace com.pelvania.home
                     ArchiveContent ac_thumbnail = new ArchiveContent { id = Data.NextArchiveContentID, type = "project", name = "aclass_logo_solo", extension = "jpg", thumbnail = "" };
                     List<ArchiveContent> new_items = new List<ArchiveContent>(Data.Archive.items);
                     new_items.Add(ac_thumbnail);
-                    List<ArchiveContent> new_items_list = new_items;
-                    Data.Archive.items = new_items_list.ToArray();
+                    Data.Archive.items = new_items.ToArray();
                     Data.SaveArchive();
                 }
             }

@@ -65,8 +65,7 @@ namespace com.pelvania.projects
                     // split by ";;", to be deleted later.
                     Debug.LogError(_error.Message);
                     //if it can't be deleted, save it in prefs to delete it later
-                    string deleteProjectsQueue = PlayerPrefs.GetString(Prefs.PPrefs_pdfsToDelete) + $"{pdfFile};;";
-                    PlayerPrefs.SetString(Prefs.PPrefs_pdfsToDelete, deleteProjectsQueue);
+                    PlayerPrefs.SetString(Prefs.PPrefs_pdfsToDelete, PlayerPrefs.GetString(Prefs.PPrefs_pdfsToDelete) + $"{pdfFile};;");
                 }
             }
 
@@ -246,8 +245,7 @@ namespace com.pelvania.projects
                     var width = (int)(texture.width * 0.6f);
                     var height = (int)(texture.height * 0.6f);
                     Texture2D thumb = new Texture2D(width, height);
-                    Color[] allTexture = texture.GetPixels(width / 3, height / 10, width, height);
-                    thumb.SetPixels(allTexture);
+                    thumb.SetPixels(texture.GetPixels(width / 3, height / 10, width, height));
                     thumb.Apply();
                     try
                     {
