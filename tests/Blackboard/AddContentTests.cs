@@ -53,22 +53,22 @@ namespace Tests.Blackboard
         {
             Board.Pick(board.Picture("marker.gif"));
             board.Loader.LoadMarker();
-            Assert.Equal(Text("message_format_markers"), board.Accept());
+            Assert.Equal(Text("message_format_markers"), board.AcceptMessage());
             Board.Pick(board.Picture("photo.bmp"));
             board.Loader.LoadImage();
-            Assert.Equal(Text("message_format_images"), board.Accept());
+            Assert.Equal(Text("message_format_images"), board.AcceptMessage());
             Board.Pick(board.File("film.avi"));
             board.Loader.LoadVideo();
-            Assert.Equal(Text("message_format_videos"), board.Accept());
+            Assert.Equal(Text("message_format_videos"), board.AcceptMessage());
             PlayerPrefs.SetInt(Prefs.PPrefs_modelTypes, 1);
             Board.Pick(board.File("notes.txt"));
             board.Loader.LoadModel();
-            Assert.Equal(Text("error_format") + Text("message_format_models"), board.Accept());
+            Assert.Equal(Text("error_format") + Text("message_format_models"), board.AcceptMessage());
 
             // Refused before it is stored.
             Board.Pick(board.File("broken.png"));
             board.Loader.LoadImage();
-            Assert.Equal(Text("error_loading_check"), board.Accept());
+            Assert.Equal(Text("error_loading_check"), board.AcceptMessage());
             Assert.Empty(Data.Archive.items);
 
             // Stored, then reported by id.
@@ -134,7 +134,7 @@ namespace Tests.Blackboard
             PlayerPrefs.SetInt(Prefs.PPrefs_modelTypes, 0);
             Board.Pick(board.File("car.glb.bin"));
             board.Loader.LoadModel();
-            Assert.Equal(Text("message_format_models"), board.Accept());
+            Assert.Equal(Text("message_format_models"), board.AcceptMessage());
             board.Modal.dontShowButton.GetComponentInChildren<Toggle>().isOn = true;
             board.Modal.Accept();
             Host.RunUntil(() => board.Loaded.Count == 2);

@@ -85,6 +85,6 @@ namespace Tests.Blackboard
 
         public ArchiveContent Last => Data.Archive.items[Data.Archive.items.Length - 1];
 
-        public string Accept() => Build.Accept(Modal);
+        public string AcceptMessage() => Build.AcceptMessage(Modal);
     }
 }

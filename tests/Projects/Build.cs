@@ -32,7 +32,7 @@ namespace Tests.Projects
         }
 
         // The text of the accept window, "" while it is hidden.
-        public static string Accept(ModalWindowHandler _modal)
+        public static string AcceptMessage(ModalWindowHandler _modal)
         {
             if (_modal.acceptWindow.GetComponent<CanvasGroup>().alpha == 0)
                 return "";

@@ -136,7 +136,7 @@ namespace Tests.Projects
             Open();
 
             Assert.Equal(30, view.projImage.texture.width);
-            Assert.Equal(Text("error_scene_corrupted"), Accept(modal));
+            Assert.Equal(Text("error_scene_corrupted"), AcceptMessage(modal));
             Assert.Equal(new[] { "Templates", "10" }, Grid());
             Assert.True(Active(view.markerButtons));
             Assert.False(Active(view.markerlessButtons));
@@ -171,7 +171,7 @@ namespace Tests.Projects
             project.name = "";
             Host.KeysDown.Add(KeyCode.Escape);
             Host.RunFrame();
-            Assert.Equal(Text("error_project_name"), Accept(modal));
+            Assert.Equal(Text("error_project_name"), AcceptMessage(modal));
 
             // A project that is not stored yet leaves even without a name.
             Data.CurrentProject = new Project { id = 9 };
@@ -214,7 +214,7 @@ namespace Tests.Projects
             Console.SetIn(new StringReader(Utils.local_path + "picked.jpg"));
             main.ChangeProjectImage();
 
-            Assert.Equal(Text("error_loading"), Accept(modal));
+            Assert.Equal(Text("error_loading"), AcceptMessage(modal));
             Assert.Equal(-1, Data.CurrentProject.thumbnail);
         }
 

@@ -136,7 +136,7 @@ namespace Tests.Viewer
         {
             OpenInventor();
             Assert.Equal(new[] { "Import", "Sample", "Header", "3", "2", "1" }, Names(inventor.projectsSV));
-            Assert.Equal(Text("message_beta_max"), Accept(modal));
+            Assert.Equal(Text("message_beta_max"), AcceptMessage(modal));
             modal.dontShowButton.GetComponentInChildren<Toggle>().isOn = true;
             modal.Accept();
             Host.RunFrames(2);
@@ -157,7 +157,7 @@ namespace Tests.Viewer
         {
             PlayerPrefs.SetInt(Prefs.PPrefs_betaMaxProjects, 1);
             OpenInventor();
-            Assert.Equal("", Accept(modal));
+            Assert.Equal("", AcceptMessage(modal));
             Assert.False(inventor.cancelButton.interactable);
             Button first = inventor.projectsSV.transform.GetChild(3).GetComponent<Button>();
             Toggle check = first.GetComponentInChildren<Toggle>();

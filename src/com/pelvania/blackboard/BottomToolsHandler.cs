@@ -132,17 +132,17 @@ namespace com.pelvania.blackboard
                 case "text":
                     ShowTextButtons();
 
-                    TextMeshPro go = _go.GetComponentInChildren<TextMeshPro>();
+                    TextMeshPro textMesh = _go.GetComponentInChildren<TextMeshPro>();
                     // Presses the buttons that match the text's current style, so the toolbar
                     // shows the object's state.
-                    if (go.fontStyle.Has(FontStyles.Bold)) OnSelected(buttons[4].GetComponent<Button>());
-                    if(go.fontStyle.Has(FontStyles.Italic)) OnSelected(buttons[5].GetComponent<Button>());
-                    if (go.fontStyle.Has(FontStyles.Underline)) OnSelected(buttons[6].GetComponent<Button>());
+                    if (textMesh.fontStyle.Has(FontStyles.Bold)) OnSelected(buttons[4].GetComponent<Button>());
+                    if(textMesh.fontStyle.Has(FontStyles.Italic)) OnSelected(buttons[5].GetComponent<Button>());
+                    if (textMesh.fontStyle.Has(FontStyles.Underline)) OnSelected(buttons[6].GetComponent<Button>());
 
-                    if(go.alignment == TextAlignmentOptions.Left) OnSelected(buttons[7].GetComponent<Button>());
-                    else if (go.alignment == TextAlignmentOptions.Center) OnSelected(buttons[8].GetComponent<Button>());
-                    else if (go.alignment == TextAlignmentOptions.Right) OnSelected(buttons[9].GetComponent<Button>());
-                    else if (go.alignment == TextAlignmentOptions.Justified) OnSelected(buttons[10].GetComponent<Button>());
+                    if(textMesh.alignment == TextAlignmentOptions.Left) OnSelected(buttons[7].GetComponent<Button>());
+                    else if (textMesh.alignment == TextAlignmentOptions.Center) OnSelected(buttons[8].GetComponent<Button>());
+                    else if (textMesh.alignment == TextAlignmentOptions.Right) OnSelected(buttons[9].GetComponent<Button>());
+                    else if (textMesh.alignment == TextAlignmentOptions.Justified) OnSelected(buttons[10].GetComponent<Button>());
 
                     ShowText(_go);
                     ShowFontSize(_go);

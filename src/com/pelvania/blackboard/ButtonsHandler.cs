@@ -91,14 +91,14 @@ namespace com.pelvania.blackboard
             }
 
             
-            ColorBlock colors2;
+            ColorBlock activeColors;
 
             // Inverse of the restore above: pressedColor holds the original normal colour while
             // the button is active, so releasing can put it back.
-            colors2 = _button.colors;
-            colors2.normalColor = colors2.selectedColor = colors2.pressedColor;
-            colors2.pressedColor = colors2.highlightedColor;
-            _button.colors = colors2;
+            activeColors = _button.colors;
+            activeColors.normalColor = activeColors.selectedColor = activeColors.pressedColor;
+            activeColors.pressedColor = activeColors.highlightedColor;
+            _button.colors = activeColors;
 
             activeButtons.Add(_button);
         }

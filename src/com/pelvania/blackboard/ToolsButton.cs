@@ -17,33 +17,33 @@ namespace com.pelvania.blackboard
         protected override void DoStateTransition(SelectionState state, bool instant)
         {
             Color tintColor;
-            Color textColor;
+            Color bgColor;
 
             switch (state)
             {
                 case SelectionState.Normal:
                     tintColor = colors.normalColor;
-                    textColor = colors.pressedColor;
+                    bgColor = colors.pressedColor;
                     break;
                 case SelectionState.Highlighted:
                     tintColor = colors.highlightedColor;
-                    textColor = colors.pressedColor;
+                    bgColor = colors.pressedColor;
                     break;
                 case SelectionState.Pressed:
                     tintColor = colors.pressedColor;
-                    textColor = colors.normalColor;
+                    bgColor = colors.normalColor;
                     break;
                 case SelectionState.Selected:
                     tintColor = colors.selectedColor;
-                    textColor = colors.pressedColor;
+                    bgColor = colors.pressedColor;
                     break;
                 case SelectionState.Disabled:
                     tintColor = colors.disabledColor;
-                    textColor = colors.pressedColor;
+                    bgColor = colors.pressedColor;
                     break;
                 default:
                     tintColor = Color.black;
-                    textColor = Color.white;
+                    bgColor = Color.white;
                     break;
             }
 
@@ -56,7 +56,7 @@ namespace com.pelvania.blackboard
                         targetGraphic.transform.parent.GetComponentInChildren<TextMeshProUGUI>().color = tintColor;
                         targetGraphic.transform.parent.GetComponent<Image>().color = tintColor;
                         // Needs a child named "bg" on the parent; without it this throws.
-                        targetGraphic.transform.parent.Find("bg").GetComponent<Image>().color = textColor;
+                        targetGraphic.transform.parent.Find("bg").GetComponent<Image>().color = bgColor;
                         break;
                     default:
                         throw new System.NotSupportedException();

@@ -169,10 +169,10 @@ namespace com.pelvania.home
 
             // EXTRACT FILES FROM ZIP
             lzip.setEncoding(65001); //set UTF8 codepage
-            int[] ok = new int[1];
-            // The result code in ok is not checked; the zip is deleted whether or not extraction
+            int[] progress = new int[1];
+            // The result code is not checked; the zip is deleted whether or not extraction
             // succeeded.
-            lzip.decompress_File(Utils.local_server_zip, Utils.local_path, ok);
+            lzip.decompress_File(Utils.local_server_zip, Utils.local_path, progress);
             File.Delete(Utils.local_server_zip);
         }
 
@@ -186,16 +186,16 @@ namespace com.pelvania.home
             String jsonFilePath = Utils.local_server + Utils.project_json;
             if (File.Exists(jsonFilePath))
             {
-                String jsonStr = Encryption.SimpleEncrypt(File.ReadAllText(jsonFilePath), Utils.encryption_key_projs, Utils.encryption_auth_projs);
-                File.WriteAllText(Utils.local_server + Utils.project_data, jsonStr);
+                String encryptedText = Encryption.SimpleEncrypt(File.ReadAllText(jsonFilePath), Utils.encryption_key_projs, Utils.encryption_auth_projs);
+                File.WriteAllText(Utils.local_server + Utils.project_data, encryptedText);
                 File.Delete(jsonFilePath);
             }
 
             jsonFilePath = Utils.local_server_archive + Utils.archive_json;
             if (File.Exists(jsonFilePath))
             {
-                String jsonStr = Encryption.SimpleEncrypt(File.ReadAllText(jsonFilePath), Utils.encryption_key_archive, Utils.encryption_auth_archive);
-                File.WriteAllText(Utils.local_server_archive + Utils.archive_data, jsonStr);
+                String encryptedText = Encryption.SimpleEncrypt(File.ReadAllText(jsonFilePath), Utils.encryption_key_archive, Utils.encryption_auth_archive);
+                File.WriteAllText(Utils.local_server_archive + Utils.archive_data, encryptedText);
                 File.Delete(jsonFilePath);
             }
         }

@@ -410,8 +410,8 @@ namespace com.pelvania.multimedia
                 {
                     // Downloaded kit names are kept in one preference, with the newest name first
                     // and "//" between names.
-                    string demoName = _name + "//" + PlayerPrefs.GetString(common.utils.Prefs.PPrefs_starterKit, "");
-                    PlayerPrefs.SetString(common.utils.Prefs.PPrefs_starterKit, demoName);
+                    string downloadedKits = _name + "//" + PlayerPrefs.GetString(common.utils.Prefs.PPrefs_starterKit, "");
+                    PlayerPrefs.SetString(common.utils.Prefs.PPrefs_starterKit, downloadedKits);
                     FillThumbnailGrid();
                 }
                 else
