@@ -27,7 +27,6 @@ namespace UnityEngine
 
         // Input; the "down" and "up" ones last one frame.
         public static HashSet<KeyCode> KeysDown { get; } = new HashSet<KeyCode>();
-        public static HashSet<KeyCode> KeysHeld { get; } = new HashSet<KeyCode>();
         public static bool[] MouseButtonsHeld { get; } = new bool[3];
         public static bool[] MouseButtonsDown { get; } = new bool[3];
         public static bool[] MouseButtonsUp { get; } = new bool[3];
@@ -103,7 +102,6 @@ namespace UnityEngine
             Logs.Clear();
             Errors.Clear();
             KeysDown.Clear();
-            KeysHeld.Clear();
             Array.Clear(MouseButtonsHeld);
             Array.Clear(MouseButtonsDown);
             Array.Clear(MouseButtonsUp);
